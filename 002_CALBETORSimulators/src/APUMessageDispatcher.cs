@@ -396,7 +396,7 @@ namespace CALBETOR.Simulators
             {
                 // Any UDP datagram that is not a valid XPort command throws XPortException and is
                 // only logged.
-                Command command = CommandProcessor.BuildCommandFromBytes(e.Data, byteArrayStartPosition: 0);
+                Command command = CommandProcessor.BuildCommandFromBytes(e.Data, offset: 0);
                 if (command as QueryFirmwareVersionCommand != null)
                     QueryFirmwareMessageReceivedEvent.SafeInvoke(this, new XPortCommandReceivedEventArgs(command, e.SenderIP, e.RemotePort, e.LocalPort, e.TimeReceived));
                 else if (command as QueryStandardConfigurationCommand != null)

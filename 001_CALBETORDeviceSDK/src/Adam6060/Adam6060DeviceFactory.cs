@@ -17,7 +17,7 @@ namespace CALBETOR.DeviceSDK.Adam6060
     /// This specific class is for interfacing the Adam6060
     /// Network Device.
     /// </summary>
-    class Adam6060DeviceFactory : IDeviceFactory
+    public class Adam6060DeviceFactory : IDeviceFactory
     {
 
         #region Private Members

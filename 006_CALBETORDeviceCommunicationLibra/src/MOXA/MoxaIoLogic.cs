@@ -4,7 +4,7 @@ using System.Text;
 using System.Net;
 
 using CALBETOR.DeviceCommunicationLibrary.Devices;
-using CALBETOR.UtilitiesLibrary.Logging;
+using CALBETOR.UtilitiesLibrary.IO.Logging;
 
 namespace CALBETOR.DeviceCommunicationLibrary.MOXA
 {

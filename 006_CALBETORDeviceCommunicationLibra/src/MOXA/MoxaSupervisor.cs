@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using CALBETOR.DeviceCommunicationLibrary.Devices;
 
-using CALBETOR.UtilitiesLibrary.Logging;
+using CALBETOR.UtilitiesLibrary.IO.Logging;
 using System.Threading;
 using CALBETOR.UtilitiesLibrary.Net;
 

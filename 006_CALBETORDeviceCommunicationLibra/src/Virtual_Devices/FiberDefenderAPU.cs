@@ -138,6 +138,14 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
             m_PingResponseWait = new AutoResetEvent(false);
         }
 
+        /// <summary>
+        /// Stands on an XPort at the given address whose TCP port is the unit's.
+        /// </summary>
+        public FiberDefenderAPU(DeviceUID uid, IPAddress ipAddress, int port)
+            : this(uid, new XPortDevice(uid, new StandardConfigurationResponse() { XPortIP = ipAddress, LocalTCPPort_CH1 = port }))
+        {
+        }
+
         public override void Connect()
         {
             base.Connect();

@@ -4,9 +4,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using CALBETOR.UtilitiesLibrary.Net;
 
-namespace CALBETOR.Simulators
+namespace CALBETOR.UtilitiesLibrary.Net
 {
     /// <summary>
     /// A simple UDP socket server that can only receive data through an ip address.  Use when you 
