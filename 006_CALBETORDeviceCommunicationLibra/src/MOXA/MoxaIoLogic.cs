@@ -171,9 +171,8 @@ namespace CALBETOR.DeviceCommunicationLibrary.MOXA
             if (indexOfOutput < 0 || indexOfOutput >= this.NumberOfDigitalOutputs)
                 throw new InvalidOperationException("Index out of Range!");
             uint[] pulValue = new uint[1];
-            // Here the index itself is passed as the count, unlike ReadInput, which passes index +
-            // 1.
-            int iReturn = MXIO_CS.E1K_DO_Reads(m_ConnectionHandle[0], 0, (byte)indexOfOutput, pulValue);
+            // As in ReadInput, the count is index + 1 channels from channel 0.
+            int iReturn = MXIO_CS.E1K_DO_Reads(m_ConnectionHandle[0], 0, (byte)(indexOfOutput + 1), pulValue);
             if (iReturn != MXIO_CS.MXIO_OK)
             {
                 throw new Exception(MoxaIoLogic.CheckErr(iReturn, "ReadOutput"));
@@ -198,7 +197,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.MOXA
             uint[] pulValue = new uint[1];
             // This is a read-modify-write: the current output mask is read so that only the chosen
             // bit changes. Another writer between the read and the write can be overwritten.
-            int iReturn = MXIO_CS.E1K_DO_Reads(m_ConnectionHandle[0], 0, (byte)indexOfOutput, pulValue);
+            int iReturn = MXIO_CS.E1K_DO_Reads(m_ConnectionHandle[0], 0, (byte)(indexOfOutput + 1), pulValue);
             if (iReturn != MXIO_CS.MXIO_OK)
             {
                 throw new Exception(MoxaIoLogic.CheckErr(iReturn, "SetOutput - Read"));
@@ -215,7 +214,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.MOXA
 
             // The whole mask is written back, so other outputs in range are rewritten with the
             // values just read.
-            iReturn = MXIO_CS.E1K_DO_Writes(m_ConnectionHandle[0], 0, (byte)indexOfOutput, pulValue[0]);
+            iReturn = MXIO_CS.E1K_DO_Writes(m_ConnectionHandle[0], 0, (byte)(indexOfOutput + 1), pulValue[0]);
             if (iReturn != MXIO_CS.MXIO_OK)
             {
                 throw new Exception(MoxaIoLogic.CheckErr(iReturn, "SetOutput - Write"));
