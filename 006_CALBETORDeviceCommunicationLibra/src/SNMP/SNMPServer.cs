@@ -232,6 +232,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
                 if (m_UDPTrapReceiver.Port != trapPort)
                 {
                     m_UDPTrapReceiver = UDPManager.GetServer(trapPort);
+                    m_UDPTrapReceiver.ReceivedDataEvent += OnUDPServerReceivedDataEvent;
                 }
             }
             // Servers are started only after both have been chosen, so an invalid argument throws

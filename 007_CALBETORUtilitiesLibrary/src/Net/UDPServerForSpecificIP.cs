@@ -435,11 +435,11 @@ namespace CALBETOR.UtilitiesLibrary.Net
             // are checked as one consistent state.
             lock (m_RunCountLock)
             {
-                if (!m_bRunning || m_iRunCount == 0)
+                if (!m_bRunning || m_iRunCount == 0 || so.UDPSocket != m_UDPSocket)
                 {
                     m_RWRunningLock.ExitReadLock();
-                    // The server was stopped: the pending receive is left unfinished and no new
-                    // receive is posted, which ends the loop.
+                    // The server was stopped, or restarted on a new socket: the pending receive is left
+                    // unfinished and no new receive is posted, which ends the loop.
                     return;
                 }
             }
