@@ -76,6 +76,9 @@ namespace CALBETOR.UtilitiesLibrary.Net
                 return;
             }
 
+            // Only this first connection is joined, so the listener is released here: a link that
+            // ends before TCPLinkConnectedEvent is handled can then be followed by a new Start.
+            Stop();
             link.Attach(socket);
             TCPLinkConnectedEvent.SafeInvoke(this, new TCPLinkEventArgs(link));
         }

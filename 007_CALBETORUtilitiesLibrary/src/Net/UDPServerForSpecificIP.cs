@@ -224,6 +224,9 @@ namespace CALBETOR.UtilitiesLibrary.Net
                         //local host for recieving (note: a second application use  a different port number here)
                         IPEndPoint localEndPoint = new IPEndPoint(this.IP, m_iUDPPort);
                         //bind the endpoint to the host so it can recieve communication.
+                        // Mono turns address reuse on for every new socket; turned off, a second
+                        // server cannot bind the same address and port, as under .NET.
+                        m_UDPSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
                         sockObject.UDPSocket.Bind(localEndPoint);
 
                         
