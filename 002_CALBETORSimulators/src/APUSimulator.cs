@@ -82,11 +82,15 @@ namespace CALBETOR.Simulators
         #region Public Methods
 
         /// <summary>
-        /// Starts a new dispatcher for the unit; throws when its address or ports cannot be bound,
-        /// for example by a second unit on the same address (the XPort UDP port is fixed).
+        /// Starts a new dispatcher for the unit unless it runs; throws when its address or ports
+        /// cannot be bound, for example by a second unit on the same address (the XPort UDP port is
+        /// fixed).
         /// </summary>
         public void Start()
         {
+            if (IsRunning)
+                return;
+
             IPAddress remoteIP = String.IsNullOrEmpty(m_Simulator.RemoteIP) ? null : IPAddress.Parse(m_Simulator.RemoteIP);
             m_Dispatcher = new APUMessageDispatcher(IPAddress.Parse(m_Simulator.IPAddress), m_Simulator.Port, remoteIP, m_Simulator.RemotePort, m_Simulator.ActiveConnect);
             m_Dispatcher.QueryFirmwareMessageReceivedEvent += OnQueryFirmwareMessageReceivedEvent;
