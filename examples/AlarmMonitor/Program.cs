@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using CALBETOR.DeviceSDK;
 using CALBETOR.DeviceSDK.FiberDefenderDevice;
 using CALBETOR.DeviceSDK.Input;
@@ -36,13 +34,7 @@ namespace AlarmMonitor
                 return 1;
             }
 
-            // The unit takes one link at a time; it may need a moment to accept again after the
-            // link DeviceWithPortAt used to check it.
-            for (int attempt = 1; ; attempt++)
-            {
-                try { unit.NetConnect(); break; }
-                catch (SocketException) when (attempt < 10) { Thread.Sleep(200); }
-            }
+            unit.NetConnect();
 
             Console.WriteLine("Connected to {0} ({1})", unit.Name, unit.Description);
             unit.AlarmEvent += OnAlarmEvent;

@@ -37,12 +37,7 @@ namespace CALBETOR.Tests
             try
             {
                 Device = (IFiberDefenderAPUDevice)new FiberDefenderAPUDeviceFactory().DeviceWithPortAt(Loopback, simulator.Port);
-                // The unit listens again only once it has seen the validity check's link close.
-                for (int attempt = 1; ; attempt++)
-                {
-                    try { Device.NetConnect(); break; }
-                    catch (System.Net.Sockets.SocketException) when (attempt < 10) { Thread.Sleep(100); }
-                }
+                Device.NetConnect();
             }
             catch (Exception)
             {

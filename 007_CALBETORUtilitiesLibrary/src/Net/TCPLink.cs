@@ -23,7 +23,9 @@ namespace CALBETOR.UtilitiesLibrary.Net
     /// One TCP connection, made by Connect or handed on by a TCPServerForSpecificIP. A receive
     /// thread raises ReceivedDataEvent for each chunk read; DisconnectingEvent is raised once each
     /// time the connection closes, whether by Disconnect, by the peer or by an error. The link can
-    /// be connected again afterwards.
+    /// be connected again afterwards. Disconnect tells the peer and waits for it to close its end;
+    /// a link closed by its peer raises DisconnectingEvent before closing its own end, so that the
+    /// peer, once disconnected, finds whatever the event started (a server listening again).
     /// </summary>
     public class TCPLink
     {
@@ -36,9 +38,15 @@ namespace CALBETOR.UtilitiesLibrary.Net
 
         #region Private Members
 
+        /// <summary>
+        /// How long Disconnect waits for the peer to close its end.
+        /// </summary>
+        private const int DisconnectWait_ms = 1000;
+
         private readonly object m_SocketLock = new object();
         private readonly int m_iMaxDataSize;
         private Socket m_Socket;
+        private Thread m_ReceiveThread;
 
         #endregion
 
@@ -113,13 +121,29 @@ namespace CALBETOR.UtilitiesLibrary.Net
         }
 
         /// <summary>
-        /// Closes the connection; does nothing when there is none.
+        /// Closes the connection once the peer has closed its end, or after DisconnectWait_ms; does
+        /// nothing when there is none.
         /// </summary>
         public void Disconnect()
         {
             Socket socket = m_Socket;
-            if (socket != null)
-                Close(socket);
+            if (socket == null)
+                return;
+
+            Thread receiveThread = m_ReceiveThread;
+            if (receiveThread != Thread.CurrentThread)
+            {
+                try
+                {
+                    socket.Shutdown(SocketShutdown.Send);
+                }
+                catch (Exception)
+                {
+                }
+                // The receive loop ends when the peer closes its end.
+                receiveThread.Join(DisconnectWait_ms);
+            }
+            Close(socket);
         }
 
         #endregion
@@ -135,9 +159,9 @@ namespace CALBETOR.UtilitiesLibrary.Net
             lock (m_SocketLock)
                 m_Socket = socket;
 
-            Thread receiveThread = new Thread(ReceiveLoop);
-            receiveThread.IsBackground = true;
-            receiveThread.Start(socket);
+            m_ReceiveThread = new Thread(ReceiveLoop);
+            m_ReceiveThread.IsBackground = true;
+            m_ReceiveThread.Start(socket);
         }
 
         private void ReceiveLoop(object state)
@@ -164,7 +188,7 @@ namespace CALBETOR.UtilitiesLibrary.Net
         }
 
         /// <summary>
-        /// Closes the socket once and raises DisconnectingEvent, unless it is no longer this link's.
+        /// Raises DisconnectingEvent and closes the socket, once, unless it is no longer this link's.
         /// </summary>
         private void Close(Socket socket)
         {
@@ -175,6 +199,8 @@ namespace CALBETOR.UtilitiesLibrary.Net
                 m_Socket = null;
             }
 
+            DisconnectingEvent.SafeInvoke(this, new TCPLinkEventArgs(this));
+
             try
             {
                 socket.Shutdown(SocketShutdown.Both);
@@ -183,8 +209,6 @@ namespace CALBETOR.UtilitiesLibrary.Net
             {
             }
             socket.Close();
-
-            DisconnectingEvent.SafeInvoke(this, new TCPLinkEventArgs(this));
         }
 
         #endregion
