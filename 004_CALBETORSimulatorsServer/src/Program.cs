@@ -15,7 +15,7 @@ namespace CALBETOR.Simulators.Server
             // Copies Debug output to the console, so debug traces show in the server window
             // alongside its own messages.
             Debug.Listeners.Add(new TextWriterTraceListener(Console.Out));
-            var config = new HttpSelfHostConfiguration("http://localhost:" + 8180 + "/examplecorp/simulatorcontrol");
+            var config = new HttpSelfHostConfiguration("http://localhost:" + Shared.SimulatorConstants.SimulatorServerDefaultPort + "/" + Shared.SimulatorConstants.SimulatorServerBase);
 
             // Routes are tried in order. "simulator/5/channel" fills {controller} and {id} here
             // first, so the zone route below receives only four-segment paths.

@@ -21,7 +21,7 @@ namespace CALBETOR.Simulators.Server.Controller
             if (sim != null)
             {
                 // Returns the simulator's own Hyperzones list.
-                return Request.CreateResponse<System.Collections.Generic.List<Hyperzone>>(HttpStatusCode.OK, sim.Hyperzones);
+                return Request.CreateResponse<IEnumerable<Hyperzone>>(HttpStatusCode.OK, sim.Hyperzones);
             }
             else
             {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Web.Http;
@@ -13,6 +14,32 @@ namespace CALBETOR.Simulators.Server.Controller
         {
             // Returns the shared list as held by IPModel.
             return Request.CreateResponse<List<IPInfo>>(HttpStatusCode.OK, IPModel.Instance.IPs);
+        }
+
+        public HttpResponseMessage GetIpById(int id)
+        {
+            IPInfo ip = IPModel.Instance.IPs.FirstOrDefault(x => x.Id == id);
+            if (ip != null)
+            {
+                return Request.CreateResponse<IPInfo>(HttpStatusCode.OK, ip);
+            }
+            else
+            {
+                return Request.CreateResponse(HttpStatusCode.NotFound, "IP Not Found");
+            }
+        }
+
+        public HttpResponseMessage GetIpByAddress(string address)
+        {
+            IPInfo ip = IPModel.Instance.IPs.FirstOrDefault(x => x.Address == address);
+            if (ip != null)
+            {
+                return Request.CreateResponse<IPInfo>(HttpStatusCode.OK, ip);
+            }
+            else
+            {
+                return Request.CreateResponse(HttpStatusCode.NotFound, "IP Not Found");
+            }
         }
     }
 }

@@ -223,6 +223,8 @@ namespace CALBETOR.UtilitiesLibrary.Net
                         sockObject.UDPSocket = m_UDPSocket;
                         //local host for recieving (note: a second application use  a different port number here)
                         IPEndPoint localEndPoint = new IPEndPoint(this.IP, m_iUDPPort);
+                        // Mono shares UDP ports by default; a second server on this ip and port must fail to bind.
+                        sockObject.UDPSocket.ExclusiveAddressUse = true;
                         //bind the endpoint to the host so it can recieve communication.
                         sockObject.UDPSocket.Bind(localEndPoint);
 
