@@ -89,6 +89,7 @@ namespace CALBETOR.Simulators.Server
         public bool PostNewSimulator(Simulator simulator)
         {
             ObjectContent<Simulator> content = new ObjectContent<Simulator>(simulator, new JsonMediaTypeFormatter());
+            content.LoadIntoBufferAsync().Wait();  // sent with a Content-Length: Mono's self-host is slow to read a chunked body
             Task<HttpResponseMessage> postTask = client.PostAsync("galnevel/simulatorcontrol/simulator", content);
             // Wait rethrows a fault or cancellation wrapped in an AggregateException, and that
             // includes hitting the 20-second timeout. A non-success status does not throw here; it
@@ -103,6 +104,7 @@ namespace CALBETOR.Simulators.Server
         public bool PutSimulator(Simulator simulator)
         {
             ObjectContent<Simulator> content = new ObjectContent<Simulator>(simulator, new JsonMediaTypeFormatter());
+            content.LoadIntoBufferAsync().Wait();  // sent with a Content-Length: Mono's self-host is slow to read a chunked body
             Task<HttpResponseMessage> postTask = client.PutAsync("galnevel/simulatorcontrol/simulator", content);
             postTask.Wait();
             if (postTask.IsCompleted && !postTask.IsCanceled && !postTask.IsFaulted)
