@@ -83,11 +83,11 @@ namespace CALBETOR.Simulators.Client.ViewModel
             #region Command Binding
 
             // Hyperzones can only be added to a HyperionZonar simulator.
-            this.AddHyperzoneCommand = new RelayCommand(OnAddHyperzone, () => this.Simulator.Series == APUSeries.HyperionZonar);
+            this.AddHyperzoneCommand = new RelayCommand(OnAddHyperzone, () => this.Simulator.Series == APUSeries.Apu5xxSeries);
             // An individual simulator takes channels at its root, while a zonar one takes them
             // only into a selected hyperzone; a null parameter passes on to OnAddChannel as a
             // root-level add.
-            this.AddChannelCommand = new RelayCommand<TreeViewItemViewModel>(x => this.OnAddChannel(x as HyperzoneViewModel), x => this.Simulator.Series == APUSeries.HyperionIndividual || (this.Simulator.Series == APUSeries.HyperionZonar && x is HyperzoneViewModel));
+            this.AddChannelCommand = new RelayCommand<TreeViewItemViewModel>(x => this.OnAddChannel(x as HyperzoneViewModel), x => this.Simulator.Series == APUSeries.Apu3xxSeries || (this.Simulator.Series == APUSeries.Apu5xxSeries && x is HyperzoneViewModel));
 
             // Disabled with no children or no selection; the item may be a channel nested in a
             // hyperzone, which Children.Remove at this level will not find.
@@ -308,7 +308,7 @@ namespace CALBETOR.Simulators.Client.ViewModel
         private void OnSubmit()
         {
             // if the platform is a grand (aka Hyperion Individual)
-            if (this.Series == APUSeries.HyperionIndividual)
+            if (this.Series == APUSeries.Apu3xxSeries)
             {
                 // The array is rebuilt from the tree so removed and added channels are reflected;
                 // each child is assumed to be a ChannelViewModel, and a failed cast leaves a null
@@ -322,7 +322,7 @@ namespace CALBETOR.Simulators.Client.ViewModel
                 }
             }
             // if the platform is a zonar (aka Hyperion Zonar)
-            else if (this.Series == APUSeries.HyperionZonar)
+            else if (this.Series == APUSeries.Apu5xxSeries)
             {
                 // NumberOfChannels is recomputed as the sum of the zone counts; with 2 hyperzones
                 // of 3 and 4 channels it becomes 7.
@@ -366,7 +366,7 @@ namespace CALBETOR.Simulators.Client.ViewModel
             this.m_SimulatorObject.RemotePort = value.RemotePort;
             this.m_SimulatorObject.Tamper = value.Tamper;
 
-            if (this.Simulator.Series == APUSeries.HyperionIndividual)
+            if (this.Simulator.Series == APUSeries.Apu3xxSeries)
             {
                 // Children line up with the server's arrays by index, so the server arrays must be
                 // at least as long as the local tree.
@@ -375,7 +375,7 @@ namespace CALBETOR.Simulators.Client.ViewModel
                     this.Children[idx].Update(value.Channels[idx]);
                 }
             }
-            else if (this.Simulator.Series == APUSeries.HyperionZonar)
+            else if (this.Simulator.Series == APUSeries.Apu5xxSeries)
             {
                 for (int idx = 0; idx < this.Children.Count; idx++)
                 {
