@@ -134,7 +134,12 @@ namespace CALBETOR.Tests
                 Assert.True(server.Proxy.PostNewSimulator(Apu3xx("alarm")));
                 var sim = server.Proxy.GetSimulatorByName("alarm");
                 var device = (IFiberDefenderAPUDevice)new FiberDefenderAPUDeviceFactory().DeviceWithPortAt(IPAddress.Loopback, sim.Port, 10000);
-                device.NetConnect();
+                // The unit listens again only once it has seen the validity check's link close.
+                for (int attempt = 1; ; attempt++)
+                {
+                    try { device.NetConnect(); break; }
+                    catch (System.Net.Sockets.SocketException) when (attempt < 50) { Thread.Sleep(100); }
+                }
                 try
                 {
                     // The first status report also clears the channel's fault; only the alarm is waited for.

@@ -223,9 +223,10 @@ namespace CALBETOR.UtilitiesLibrary.Net
                         sockObject.UDPSocket = m_UDPSocket;
                         //local host for recieving (note: a second application use  a different port number here)
                         IPEndPoint localEndPoint = new IPEndPoint(this.IP, m_iUDPPort);
-                        // Mono shares UDP ports by default; a second server on this ip and port must fail to bind.
-                        sockObject.UDPSocket.ExclusiveAddressUse = true;
                         //bind the endpoint to the host so it can recieve communication.
+                        // Mono turns address reuse on for every new socket; turned off, a second
+                        // server cannot bind the same address and port, as under .NET.
+                        m_UDPSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
                         sockObject.UDPSocket.Bind(localEndPoint);
 
                         
