@@ -12,7 +12,7 @@ namespace CALBETOR.Tests
     /// The client's view models against the server process. WPF is not run, so the list a refresh
     /// fills is not read, and commands that run on a worker task are awaited by polling the server.
     /// </summary>
-    [Collection("Loopback units")]
+    [Collection(LoopbackUnitCollection.Name)]
     public class ClientViewModelTests
     {
         private static SimulatorListViewModel Connected()

@@ -14,8 +14,8 @@ using Xunit;
 namespace CALBETOR.Tests
 {
     /// <summary>
-    /// Every test that runs a simulated unit on 127.0.0.1 belongs here: one address holds the fixed
-    /// XPort UDP port for one unit at a time.
+    /// Every test that runs a simulated unit or the simulator server on 127.0.0.1 belongs here: one
+    /// address holds the fixed XPort UDP port for one unit at a time, and one server holds its port.
     /// </summary>
     [CollectionDefinition(Name)]
     public class LoopbackUnitCollection { public const string Name = "Simulated unit on 127.0.0.1"; }

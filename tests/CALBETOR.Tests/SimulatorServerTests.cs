@@ -18,13 +18,6 @@ using Xunit;
 namespace CALBETOR.Tests
 {
     /// <summary>
-    /// Every test that runs the server or a unit on 127.0.0.1: one server holds port 8180 and one
-    /// unit holds 127.0.0.1's XPort port at a time.
-    /// </summary>
-    [CollectionDefinition("Loopback units", DisableParallelization = true)]
-    public class LoopbackUnitsCollection { }
-
-    /// <summary>
     /// The built server run as its users run it: mono, "Server Started.", Enter quits.
     /// </summary>
     internal sealed class ServerProcess : IDisposable
@@ -64,7 +57,7 @@ namespace CALBETOR.Tests
         }
     }
 
-    [Collection("Loopback units")]
+    [Collection(LoopbackUnitCollection.Name)]
     public class SimulatorServerTests
     {
         internal static Simulator Apu3xx(string name)
@@ -134,12 +127,7 @@ namespace CALBETOR.Tests
                 Assert.True(server.Proxy.PostNewSimulator(Apu3xx("alarm")));
                 var sim = server.Proxy.GetSimulatorByName("alarm");
                 var device = (IFiberDefenderAPUDevice)new FiberDefenderAPUDeviceFactory().DeviceWithPortAt(IPAddress.Loopback, sim.Port, 10000);
-                // The unit listens again only once it has seen the validity check's link close.
-                for (int attempt = 1; ; attempt++)
-                {
-                    try { device.NetConnect(); break; }
-                    catch (System.Net.Sockets.SocketException) when (attempt < 50) { Thread.Sleep(100); }
-                }
+                device.NetConnect();
                 try
                 {
                     // The first status report also clears the channel's fault; only the alarm is waited for.
