@@ -18,20 +18,16 @@ namespace CALBETOR.Simulators.Server.Controller
 
         public HttpResponseMessage GetIpById(int id)
         {
-            IPInfo ip = IPModel.Instance.IPs.FirstOrDefault(x => x.Id == id);
-            if (ip != null)
-            {
-                return Request.CreateResponse<IPInfo>(HttpStatusCode.OK, ip);
-            }
-            else
-            {
-                return Request.CreateResponse(HttpStatusCode.NotFound, "IP Not Found");
-            }
+            return FoundOrNotFound(IPModel.Instance.IPs.FirstOrDefault(x => x.Id == id));
         }
 
         public HttpResponseMessage GetIpByAddress(string address)
         {
-            IPInfo ip = IPModel.Instance.IPs.FirstOrDefault(x => x.Address == address);
+            return FoundOrNotFound(IPModel.Instance.IPs.FirstOrDefault(x => x.Address == address));
+        }
+
+        private HttpResponseMessage FoundOrNotFound(IPInfo ip)
+        {
             if (ip != null)
             {
                 return Request.CreateResponse<IPInfo>(HttpStatusCode.OK, ip);
