@@ -82,7 +82,7 @@ namespace CALBETOR.Simulators.Client.ViewModel
 
             #region Command Binding
 
-            // Hyperzones can only be added to a HyperionZonar simulator.
+            // Hyperzones can only be added to an Apu5xxSeries simulator.
             this.AddHyperzoneCommand = new RelayCommand(OnAddHyperzone, () => this.Simulator.Series == APUSeries.Apu5xxSeries);
             // An individual simulator takes channels at its root, while a zonar one takes them
             // only into a selected hyperzone; a null parameter passes on to OnAddChannel as a

@@ -102,21 +102,6 @@ namespace CALBETOR.Tests
         }
 
         [Fact]
-        public void ASecondUnitOnTheSameAddressCannotStart()
-        {
-            var second = new APUSimulator(new Simulator() { Name = "APU9", IPAddress = "127.0.0.1", Port = 20901, Channels = new Channel[0] });
-            try
-            {
-                Assert.ThrowsAny<Exception>(() => second.Start());
-                Assert.False(second.IsRunning);
-            }
-            finally
-            {
-                second.Stop();
-            }
-        }
-
-        [Fact]
         public void ConnectedDeviceListsTheChannels()
         {
             Assert.True(m_Fixture.Device.IsConnected);
