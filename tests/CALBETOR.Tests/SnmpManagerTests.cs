@@ -126,6 +126,26 @@ namespace CALBETOR.Tests
         }
 
         [Fact]
+        public void CustomMessagePortStoppedAndStartedAgainRaisesAReplyOnce()
+        {
+            int port;
+            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            m_Manager.SNMPServer.Stop();
+            m_Manager.SNMPServer.StartCustomServer(port, SNMPServer.DefaultManagerTrapPort);
+            m_Manager.SNMPServer.Stop();
+            m_Manager.SNMPServer.StartCustomServer(port, SNMPServer.DefaultManagerTrapPort);
+            var replies = new ConcurrentQueue<int>();
+            m_Manager.SysDescrReceivedEvent += (s, e) => replies.Enqueue(e.RequestID);
+
+            int id = Reply<GenericSNMPDataReceivedEventArgs<string>>(h => m_Manager.SysDescrReceivedEvent += h,
+                () => m_Manager.RequestSysDescr(Agent, m_Agent.Port, m_Token), e => e.RequestID).RequestID;
+
+            Thread.Sleep(500);
+            Assert.Single(replies, id);
+        }
+
+        [Fact]
         public void LoopbackIfOperStatusIsUp()
         {
             var status = Reply<InterfaceStatusEventArgs>(h => m_Manager.IfOperStatusReceivedEvent += h,

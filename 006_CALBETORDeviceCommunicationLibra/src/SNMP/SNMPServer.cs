@@ -223,7 +223,9 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
                 //If this is a new port then create a new server
                 if (m_UDPMessageServer.Port != messagePort)
                 {
+                    m_UDPMessageServer.ReceivedDataEvent -= OnUDPServerReceivedDataEvent;
                     m_UDPMessageServer = UDPManager.GetServer(messagePort);
+                    m_UDPMessageServer.ReceivedDataEvent += OnUDPServerReceivedDataEvent;
                 }
             }
             if (bOpenTrapServer)
@@ -231,6 +233,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
                 //If this is a new port then create a new server
                 if (m_UDPTrapReceiver.Port != trapPort)
                 {
+                    m_UDPTrapReceiver.ReceivedDataEvent -= OnUDPServerReceivedDataEvent;
                     m_UDPTrapReceiver = UDPManager.GetServer(trapPort);
                     m_UDPTrapReceiver.ReceivedDataEvent += OnUDPServerReceivedDataEvent;
                 }
