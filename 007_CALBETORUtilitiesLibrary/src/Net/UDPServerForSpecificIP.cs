@@ -227,6 +227,7 @@ namespace CALBETOR.UtilitiesLibrary.Net
                         // Mono turns address reuse on for every new socket; turned off, a second
                         // server cannot bind the same address and port, as under .NET.
                         m_UDPSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+                        m_UDPSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, true);
                         sockObject.UDPSocket.Bind(localEndPoint);
 
                         
