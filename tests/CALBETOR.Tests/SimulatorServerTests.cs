@@ -156,7 +156,7 @@ namespace CALBETOR.Tests
         }
 
         [Fact]
-        public void HyperzonesAndZonesOf5xxSimulatorAndUnknownIdIsNotFound()
+        public void HyperzonesAndZonesOf5xxSimulatorNoneOf3xxAndUnknownIdIsNotFound()
         {
             using (var server = new ServerProcess())
             {
@@ -178,6 +178,13 @@ namespace CALBETOR.Tests
                 Assert.Equal(new[] { "ZONE-0", "ZONE-1", "ZONE-2" }, zones.Select(x => x.Name));
                 Assert.Equal(HttpStatusCode.NotFound, client.GetAsync("hyperzone/" + (id + 1)).Result.StatusCode);
                 Assert.Equal(HttpStatusCode.NotFound, client.GetAsync("channel/" + (id + 1)).Result.StatusCode);
+
+                // A 3xx simulator, as the editor sends it, has channels and no hyperzones.
+                Assert.True(server.Proxy.DeleteSimulator(server.Proxy.GetSimulatorById(id)));
+                Assert.True(server.Proxy.PostNewSimulator(Apu3xx("individual")));
+                var response = client.GetAsync("channel/" + server.Proxy.GetSimulatorByName("individual").Id).Result;
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                Assert.Empty(response.Content.ReadAsAsync<List<Channel>>().Result);
             }
         }
     }

@@ -27,7 +27,7 @@ namespace CALBETOR.Simulators.Server.Controller
                 // Flattens every hyperzone's zones into one sequence, so a simulator with no
                 // hyperzones returns an empty list rather than NotFound.
                 var allZones =
-                from hzone in sim.Hyperzones
+                from hzone in sim.Hyperzones ?? new Hyperzone[0]
                 from zone in hzone.Zones
                 select zone;
 
