@@ -34,7 +34,15 @@ namespace CALBETOR.Simulators.Server
             {
                 // Blocks until the listener is bound; a failure to open surfaces here as an
                 // AggregateException before anything is printed.
-                svr.OpenAsync().Wait();
+                try
+                {
+                    svr.OpenAsync().Wait();
+                }
+                catch (AggregateException e) when (e.InnerException is NullReferenceException && e.InnerException.TargetSite.Name == "BeginAcceptChannel")
+                {
+                    // Mono's channel listener may hand BeginAcceptChannel a null accept result after
+                    // its accept has already started; the accept completes and the server serves.
+                }
 
                 Console.WriteLine("Examplecorp APU Simulator Server" + Environment.NewLine +
                                   "Copyright (c) Examplecorp Inc. 2012");
