@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Net;
 using System.Threading;
-using CALBETOR.DeviceCommunicationLibrary.Devices;
 using CALBETOR.DeviceSDK;
 using CALBETOR.DeviceSDK.FiberDefenderDevice;
 using CALBETOR.DeviceSDK.Input;
@@ -89,16 +88,7 @@ namespace CALBETOR.Tests
         [Fact]
         public void XPortSupervisorFindsTheUnitWithItsTcpPort()
         {
-            var supervisor = new XPortSupervisor() { DeviceDB = new DeviceDatabase() };
-            supervisor.Start();
-            try
-            {
-                Assert.Equal(20301, supervisor.DeviceAt(UnitFixture.Loopback, 10000).LocalPort);
-            }
-            finally
-            {
-                supervisor.Stop();
-            }
+            Assert.Equal(20301, SimulatorServerTests.XPortAtLoopback(10000).LocalPort);
         }
 
         [Fact]
