@@ -315,8 +315,9 @@ namespace CALBETOR.UtilitiesLibrary.Net
         /// <returns>Number of bytes sent.</returns>
         public int Send(byte[] data, string remoteHost, int port)
         {
-            // Only the first resolved address is used; an unresolvable host throws from Dns.
-            return Send(data, Dns.GetHostAddresses(remoteHost)[0], port);
+            // The first IPv4 address is used, as the socket is IPv4; an unresolvable host throws
+            // from Dns.
+            return Send(data, Dns.GetHostAddresses(remoteHost).First(a => a.AddressFamily == AddressFamily.InterNetwork), port);
         }
 
         public int Send(byte[] data, IPAddress remoteIP, int port)
@@ -452,7 +453,17 @@ namespace CALBETOR.UtilitiesLibrary.Net
             try
             {
                 lock (so.UDPSocket)
-                    bytesRead = so.UDPSocket.EndReceiveFrom(ar, ref remoteEP);
+                {
+                    try
+                    {
+                        bytesRead = so.UDPSocket.EndReceiveFrom(ar, ref remoteEP);
+                    }
+                    catch (SocketException ex) when (ex.SocketErrorCode == SocketError.MessageSize)
+                    {
+                        // A datagram larger than the buffer is cut to the buffer size.
+                        bytesRead = so.Buffer.Length;
+                    }
+                }
 
                 endPoint = (IPEndPoint)remoteEP;
 
@@ -484,19 +495,20 @@ namespace CALBETOR.UtilitiesLibrary.Net
             }
             catch (Exception)
             {
-                // if error receiving, then kill the listener
+                // A failed receive or handler ends only this datagram: while the server still runs
+                // on this socket the next receive is posted, so every user that started it keeps
+                // receiving. Nothing is rethrown on this thread-pool callback thread, where no
+                // caller could catch it.
                 try
                 {
-                    // Any receive failure counts as one Stop, which is enough to close the socket
-                    // only when a single Start is outstanding.
-                    Stop();
+                    lock (so.UDPSocket)
+                        if (m_bRunning && so.UDPSocket == m_UDPSocket)
+                            so.UDPSocket.BeginReceiveFrom(so.Buffer, 0, so.Buffer.Length, SocketFlags.None,
+                                                ref remoteEP, m_ReceiveCallback, so);
                 }
                 catch (Exception)
                 {
                 }
-
-                // Rethrown on a thread-pool callback thread, where no caller can catch it.
-                throw;
             }
         }
 
@@ -582,7 +594,7 @@ namespace CALBETOR.UtilitiesLibrary.Net
         [Obsolete("Do not use this method in production code.")]
         public static NetworkDataReceivedEventArgs SendReceiveData(byte[] dataToSend, string remoteHost, int port, int timeout_ms = 1000)
         {
-            return SendReceiveData(dataToSend, Dns.GetHostAddresses(remoteHost)[0], port, timeout_ms);
+            return SendReceiveData(dataToSend, Dns.GetHostAddresses(remoteHost).First(a => a.AddressFamily == AddressFamily.InterNetwork), port, timeout_ms);
         }
 
 
@@ -607,6 +619,7 @@ namespace CALBETOR.UtilitiesLibrary.Net
 
             UdpClient client = new UdpClient();
             IPEndPoint testEP = new IPEndPoint(IPAddress.Any, 0);
+            int localPort;
 
             try
             {
@@ -617,6 +630,7 @@ namespace CALBETOR.UtilitiesLibrary.Net
                 client.Connect(remoteIP, port);
                 //Sends a datagram to a remote device.
                 client.Send(dataToSend, dataToSend.Length);
+                localPort = ((IPEndPoint)client.Client.LocalEndPoint).Port;
                 //receive data from any host
                 returnData = client.Receive(ref testEP);
 
@@ -626,9 +640,8 @@ namespace CALBETOR.UtilitiesLibrary.Net
                 client.Close();
             }
 
-            // testEP.Port is the replying sender's port and is passed in the local-port slot,
-            // while the destination port is passed as the remote port.
-            return new NetworkDataReceivedEventArgs(returnData, remoteIP, port, testEP.Port, DateTime.Now);
+            // testEP is the replying sender; the local port is the one the datagram was sent from.
+            return new NetworkDataReceivedEventArgs(returnData, remoteIP, testEP.Port, localPort, DateTime.Now);
         }
 
 
