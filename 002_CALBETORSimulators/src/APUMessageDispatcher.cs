@@ -126,7 +126,7 @@ namespace CALBETOR.Simulators
         {
             //Cancel the active connect task before closing the TCP Connection
             // as closing the TCP Connection will reinitiate another active connect task
-            if ((m_ActiveConnectTask != null) && (m_ActiveConnectTask.Status == TaskStatus.Running))
+            if ((m_ActiveConnectTask != null) && (!m_ActiveConnectTask.IsCompleted))
                 m_ActiveConnectTaskCancelation.Cancel();
 
             //Stop all the services
@@ -142,13 +142,13 @@ namespace CALBETOR.Simulators
         #region Private Methods
         private void StartActiveConnect()
         {
-            //Create a cancellation task to allow for the task to be assassinated when we're done
-            m_ActiveConnectTaskCancelation = new CancellationTokenSource();
-            CancellationToken taskCancelToken = m_ActiveConnectTaskCancelation.Token;
-            // A second task is not started while one is still running; the new token source still
-            // replaces the old one, so Stop cancels through the latest source.
+            // A second task is not started while one is still running, and the running task keeps
+            // its token source, so Stop cancels the task that runs.
             if ((m_ActiveConnectTask == null) || (m_ActiveConnectTask.Status != TaskStatus.Running))
             {
+                //Create a cancellation task to allow for the task to be assassinated when we're done
+                m_ActiveConnectTaskCancelation = new CancellationTokenSource();
+                CancellationToken taskCancelToken = m_ActiveConnectTaskCancelation.Token;
                 //Connect to the CALBETOR device
                 m_ActiveConnectTask = Task.Factory.StartNew(() =>
                     {
@@ -162,8 +162,10 @@ namespace CALBETOR.Simulators
                             try
                             {
                                 // The five second wait comes before each attempt, so even the
-                                // first connection try is delayed by five seconds.
-                                Thread.Sleep(5000);
+                                // first connection try is delayed by five seconds. A Stop during
+                                // the wait ends the task without connecting.
+                                if (taskCancelToken.WaitHandle.WaitOne(5000) || !m_UdpServer.IsRunning)
+                                    break;
                                 // Connect failures are swallowed so the loop keeps retrying until
                                 // connected, cancelled, or the UDP server stops.
                                 m_TcpLink.Connect(IPAddress, Port, RemoteIPAddress, RemotePort);
@@ -189,9 +191,8 @@ namespace CALBETOR.Simulators
         {
             bool result = false;
 
-            // Attribute throws when MessageType is missing, and this exception is not caught in
-            // the receive callback.
-            if (message.Attribute("MessageType").Value == "Request")
+            // A message without MessageType is no request.
+            if ((string)message.Attribute("MessageType") == "Request")
             {
                 XElement deviceIdentification = message.Element("DeviceIdentification");
                 if ((deviceIdentification != null) && (deviceIdentification.Element("DeviceName") != null))
@@ -204,7 +205,7 @@ namespace CALBETOR.Simulators
         {
             bool result = false;
 
-            if (message.Attribute("MessageType").Value == "Request")
+            if ((string)message.Attribute("MessageType") == "Request")
             {
 
                 // The first SimpleCommand anywhere below the root is used, not only a direct
@@ -232,7 +233,8 @@ namespace CALBETOR.Simulators
             // Leading CR/LF bytes between messages are stripped so the declaration check can match
             // at position zero.
             rawStrData = rawStrData.TrimStart(new char[] { '\r', '\n' });
-            if ((rawStrData == null) || (rawStrData == String.Empty))
+            // With nothing new, a message still buffered from an earlier read is taken.
+            if (((rawStrData == null) || (rawStrData == String.Empty)) && (m_ICD100MessageBuffer.Length == 0))
                 return true;
 
             // The buffer is shared by every TCP receive callback, so appending, slicing and
@@ -361,6 +363,10 @@ namespace CALBETOR.Simulators
                         ConfigurationReqestRecievedEvent.SafeInvoke(this, new XMLRecievedEventArgs(message, ""));
                     break;
             }
+
+            // One read can hold more than one message: the next one in the buffer is taken now, not
+            // when more data arrives.
+            OnTcpLinkReceivedDataEvent(sender, new NetworkDataReceivedEventArgs(new byte[0], e.SenderIP, e.RemotePort, e.LocalPort, e.TimeReceived));
         }
 
         /// <summary>
