@@ -80,10 +80,10 @@ namespace CALBETOR.Simulators.Client.ViewModel
         {
             var value = obj as Hyperzone;
             // Updates from a hyperzone with a different Id are ignored; otherwise children are
-            // matched to the zones by index.
+            // matched to the zones by index, as far as both reach.
             if (value != null && value.Id == this.m_Hyperzone.Id)
             {
-                for (int idx = 0; idx < value.Zones.Length; idx++)
+                for (int idx = 0; idx < (value.Zones ?? new Channel[0]).Length && idx < this.Children.Count; idx++)
                 {
                     this.Children[idx].Update(value.Zones[idx]);
                 }

@@ -32,7 +32,7 @@ namespace CALBETOR.Simulators.Client.ViewModel
         private SimulatorViewModel m_SimulatorsSelectedItem;
 
         /// <summary>
-        /// Used in the service address only when the first connect builds the proxy.
+        /// Used in the service address when a connect builds the proxy.
         /// </summary>
         private string m_ServerAddress = "localhost";
 
@@ -145,6 +145,8 @@ namespace CALBETOR.Simulators.Client.ViewModel
                 if (m_ServerAddress != value)
                 {
                     m_ServerAddress = value;
+                    // The next connect builds a proxy to the new address.
+                    m_SimulatorClient = null;
                     RaisePropertyChanged("ServerAddress");
                 }
             }
@@ -165,6 +167,7 @@ namespace CALBETOR.Simulators.Client.ViewModel
                 if (m_ServerPort != value)
                 {
                     m_ServerPort = value;
+                    m_SimulatorClient = null;
                     RaisePropertyChanged("ServerPort");
                 }
             }
@@ -212,8 +215,7 @@ namespace CALBETOR.Simulators.Client.ViewModel
             {
                 if (m_SimulatorClient == null)
                 {
-                    // The proxy is built once, so changing the address or port after a connect has
-                    // no effect on later calls.
+                    // The proxy is built again after the address or port changed.
                     this.m_SimulatorClient = new SimulatorProxy(new Uri("http://" + m_ServerAddress + ":" + m_ServerPort.ToString() + "/"));
                 }
 
@@ -230,6 +232,11 @@ namespace CALBETOR.Simulators.Client.ViewModel
             {
                 this.ConnectionToServerFailedEvent.SafeInvoke(this, null);
             }
+            catch (UriFormatException)
+            {
+                // An address that makes no URI fails the connect as an unreachable server does.
+                this.ConnectionToServerFailedEvent.SafeInvoke(this, null);
+            }
         }
 
         /// <summary>
@@ -238,23 +245,27 @@ namespace CALBETOR.Simulators.Client.ViewModel
         private void OnRefresh()
         {
             // It runs off the UI thread; WPFClear and WPFAdd change the collection on the WPF
-            // thread.
+            // thread. A failed refresh is told as a failed connection.
             Task.Factory.StartNew(() =>
             {
                 var tempList = m_SimulatorClient.GetAllSimulators();
 
-                // because you can't do wpf thread re-parenting, clear on the wpf thread
-                this.Simulators.WPFClear<SimulatorViewModel>();
-
-                // similarly, the add always has to happen in the base WPF thread by being contained within its own task and added within
-                // that task
-                tempList.ForEach(x =>
+                // Overlapping refreshes clear and fill the list one after the other.
+                lock (this.Simulators)
                 {
-                    // Each view model is built on the worker thread and only the add to the
-                    // collection is dispatched.
-                    this.Simulators.WPFAdd(new SimulatorViewModel(this, x));
-                });
-            });
+                    // because you can't do wpf thread re-parenting, clear on the wpf thread
+                    this.Simulators.WPFClear<SimulatorViewModel>();
+
+                    // similarly, the add always has to happen in the base WPF thread by being contained within its own task and added within
+                    // that task
+                    tempList.ForEach(x =>
+                    {
+                        // Each view model is built on the worker thread and only the add to the
+                        // collection is dispatched.
+                        this.Simulators.WPFAdd(new SimulatorViewModel(this, x));
+                    });
+                }
+            }).ContinueWith(t => this.ConnectionToServerFailedEvent.SafeInvoke(this, null), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -263,13 +274,14 @@ namespace CALBETOR.Simulators.Client.ViewModel
         private void OnRemove()
         {
             // prevent null pointer exceptions
-            if (this.m_SimulatorsSelectedItem != null)
+            var selected = this.m_SimulatorsSelectedItem;
+            if (selected != null)
             {
                 Task.Factory.StartNew(() =>
                 {
-                    // The selected item is read when the task runs, not when the command fires, so
-                    // a change of selection in between affects which simulator is deleted.
-                    if (m_SimulatorClient.DeleteSimulator(this.m_SimulatorsSelectedItem.Simulator))
+                    // The selected item is taken when the command fires, so a change of selection
+                    // before the task runs does not change which simulator is deleted.
+                    if (m_SimulatorClient.DeleteSimulator(selected.Simulator))
                     {
                         // it's more convenient to regenerate the tree instead of removing just the one item
                         // with all of the linking that needs to happen within the viewmodel
@@ -284,18 +296,19 @@ namespace CALBETOR.Simulators.Client.ViewModel
         /// </summary>
         private void OnUpdate()
         {
-            if (this.m_SimulatorsSelectedItem == null)
+            var selected = this.m_SimulatorsSelectedItem;
+            if (selected == null)
             {
                 return;
             }
 
             Task.Factory.StartNew(() =>
             {
-                if (m_SimulatorClient.PutSimulator(this.SimulatorsSelectedItem.Simulator))
+                if (m_SimulatorClient.PutSimulator(selected.Simulator))
                 {
                     // The simulator is fetched again after a successful put, so the tree shows the
                     // state the server now holds.
-                    this.SimulatorsSelectedItem.Update(m_SimulatorClient.GetSimulatorById(SimulatorsSelectedItem.Simulator.Id));
+                    selected.Update(m_SimulatorClient.GetSimulatorById(selected.Simulator.Id));
                 }
             });
         }

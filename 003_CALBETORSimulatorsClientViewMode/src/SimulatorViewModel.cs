@@ -90,7 +90,7 @@ namespace CALBETOR.Simulators.Client.ViewModel
             this.AddChannelCommand = new RelayCommand<TreeViewItemViewModel>(x => this.OnAddChannel(x as HyperzoneViewModel), x => this.Simulator.Series == APUSeries.Apu3xxSeries || (this.Simulator.Series == APUSeries.Apu5xxSeries && x is HyperzoneViewModel));
 
             // Disabled with no children or no selection; the item may be a channel nested in a
-            // hyperzone, which Children.Remove at this level will not find.
+            // hyperzone, which is removed from that hyperzone.
             this.RemoveZoneCommand = new RelayCommand<TreeViewItemViewModel>(x => this.OnRemoveChild(x), x => this.Children.Count > 0 && x != null);
 
             this.SubmitCommand = new RelayCommand(this.OnSubmit);
@@ -278,9 +278,9 @@ namespace CALBETOR.Simulators.Client.ViewModel
         /// </summary>
         private void OnAddHyperzone()
         {
-            // The Id is the child count, so after removing one of three zones the next new one
-            // gets Id 2, which an existing zone may already have.
-            var id = this.Children.Count;
+            // The Id is one past the highest Id, so after removing one of three hyperzones the
+            // next new one gets Id 3, which no existing hyperzone has.
+            var id = this.Children.OfType<HyperzoneViewModel>().Select(x => x.Hyperzone.Id).DefaultIfEmpty(-1).Max() + 1;
             var hyperzone = new Hyperzone()
             {
                 Id = id,
@@ -298,7 +298,7 @@ namespace CALBETOR.Simulators.Client.ViewModel
         /// <param name="item">the item that was selected to be removed</param>
         private void OnRemoveChild(TreeViewItemViewModel item)
         {
-            this.Children.Remove(item);
+            (item.Parent ?? this).Children.Remove(item);
         }
 
         /// <summary>
@@ -311,13 +311,13 @@ namespace CALBETOR.Simulators.Client.ViewModel
             if (this.Series == APUSeries.Apu3xxSeries)
             {
                 // The array is rebuilt from the tree so removed and added channels are reflected;
-                // each child is assumed to be a ChannelViewModel, and a failed cast leaves a null
-                // entry.
-                this.m_SimulatorObject.Channels = new Channel[this.Children.Count];
+                // only the channel children are kept, hyperzones loaded beside them are not.
+                var channels = this.Children.OfType<ChannelViewModel>().ToList();
+                this.m_SimulatorObject.Channels = new Channel[channels.Count];
                 this.m_SimulatorObject.NumberOfChannels = this.m_SimulatorObject.Channels.Length;
                 for (int idx = 0; idx < this.m_SimulatorObject.Channels.Length; idx++)
                 {
-                    var child = this.Children[idx] as ChannelViewModel;
+                    var child = channels[idx];
                     this.m_SimulatorObject.Channels[idx] = child.Channel;
                 }
             }
@@ -325,13 +325,14 @@ namespace CALBETOR.Simulators.Client.ViewModel
             else if (this.Series == APUSeries.Apu5xxSeries)
             {
                 // NumberOfChannels is recomputed as the sum of the zone counts; with 2 hyperzones
-                // of 3 and 4 channels it becomes 7.
-                this.m_SimulatorObject.Hyperzones = new Hyperzone[this.Children.Count];
+                // of 3 and 4 channels it becomes 7. Only the hyperzone children are kept.
+                var hyperzones = this.Children.OfType<HyperzoneViewModel>().ToList();
+                this.m_SimulatorObject.Hyperzones = new Hyperzone[hyperzones.Count];
 
                 this.m_SimulatorObject.NumberOfChannels = 0;
                 for (int idx = 0; idx < this.m_SimulatorObject.Hyperzones.Length; idx++)
                 {
-                    var child = this.Children[idx] as HyperzoneViewModel;
+                    var child = hyperzones[idx];
                     // GetHyperzone rebuilds each hyperzone's Zones array from its children before
                     // that array's length is counted.
                     this.m_SimulatorObject.Hyperzones[idx] = child.GetHyperzone();

@@ -43,8 +43,19 @@ namespace CALBETOR.Tests
 
             using (new ServerProcess())
             {
-                list = new SimulatorListViewModel();
+                // A wrong port and a malformed address fail; the corrected port then connects.
+                list = new SimulatorListViewModel() { ServerPort = 8181 };
+                list.ConnectionToServerFailedEvent += (s, e) => failed = true;
                 list.ConnectionToServerSucceededEvent += (s, e) => succeeded = true;
+                failed = false;
+                list.ConnectCommand.Execute(null);
+                Assert.True(failed);
+                list.ServerAddress = "local host";
+                failed = false;
+                list.ConnectCommand.Execute(null);
+                Assert.True(failed);
+                list.ServerAddress = "localhost";
+                list.ServerPort = 8180;
                 list.ConnectCommand.Execute(null);
                 Assert.True(succeeded);
                 Assert.Contains("127.0.0.1", new SimulatorViewModel(list, new Simulator()).IPAddressValues);
@@ -79,7 +90,26 @@ namespace CALBETOR.Tests
                 posted = server.Proxy.GetSimulatorByName("5xx");
                 Assert.Equal(2, posted.NumberOfChannels);
                 Assert.Equal(2, posted.Hyperzones.Single().Zones.Length);
+                Assert.True(server.Proxy.DeleteSimulator(posted));
+
+                // A 3xx simulator loaded with channels and hyperzones submits its channels only.
+                var mixed = new SimulatorViewModel(list, new Simulator() { Name = "mixed", IPAddress = "127.0.0.1", Port = 10001, Series = APUSeries.Apu3xxSeries,
+                    Channels = new[] { new Channel() { Id = 0, Name = "CH0" } }, Hyperzones = new[] { new Hyperzone() { Id = 0, Name = "HZ0" } } }, true);
+                mixed.SubmitCommand.Execute(null);
+                Assert.Equal("CH0", server.Proxy.GetSimulatorByName("mixed").Channels.Single().Name);
             }
+        }
+
+        [Fact]
+        public void HyperzoneUpdateTakesTheZonesItShows()
+        {
+            Func<Channel[], Simulator> zonar = zones => new Simulator() { Series = APUSeries.Apu5xxSeries, Hyperzones = new[] { new Hyperzone() { Id = 0, Zones = zones } } };
+            var editor = new SimulatorViewModel(new SimulatorListViewModel(), zonar(new[] { new Channel() { Id = 0 } }));
+
+            editor.Update(zonar(new[] { new Channel() { Id = 0, Alarm = true }, new Channel() { Id = 1, Alarm = true } }));
+            editor.Update(zonar(null));
+
+            Assert.True(editor.Simulator.Hyperzones[0].Zones[0].Alarm);
         }
 
         [Fact]
