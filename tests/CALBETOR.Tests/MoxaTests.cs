@@ -2,6 +2,9 @@ using System;
 using System.Net;
 using CALBETOR.DeviceCommunicationLibrary.Devices;
 using CALBETOR.DeviceCommunicationLibrary.MOXA;
+using CALBETOR.DeviceSDK.Connect;
+using CALBETOR.DeviceSDK.Input;
+using CALBETOR.DeviceSDK.MOXA;
 using Xunit;
 
 namespace CALBETOR.Tests
@@ -32,6 +35,16 @@ namespace CALBETOR.Tests
             Assert.True(m_Moxa.ReadInput(2));
             Assert.False(m_Moxa.ReadInput(3));
             Assert.True(m_Moxa.ReadInput(8));
+        }
+
+        [Fact]
+        public void DeviceReadOfAMissingInputThrows()
+        {
+            // The SDK device, as the factory's broadcast scan (never run in a test) wraps the module.
+            var device = (IDigitalInputDevice)Activator.CreateInstance(typeof(MoxaIOE1kDeviceFactory).Assembly.GetType("CALBETOR.DeviceSDK.MOXA.MoxaIOE1KDevice"), m_Moxa);
+            ((INetConnectDevice)device).NetConnect();
+
+            Assert.Throws<InvalidOperationException>(() => device.ReadDigitalInput(device.NumberOfDigitalInputs));
         }
 
         [Fact]

@@ -584,8 +584,8 @@ namespace CALBETOR.DeviceSDK.Examples
                 {
                     this.inBatchJob = false;
 
-                    // The queued changes are not cleared after they are applied. A later session
-                    // will apply them again unless a cancel clears them.
+                    // The queued changes are cleared once applied, so a later session does not
+                    // apply them again.
                     foreach (KeyValuePair<string, Dictionary<string, string>> setting in this.settingsToBeChanged)
                     {
                         foreach (KeyValuePair<string, string> prop in setting.Value)
@@ -593,6 +593,7 @@ namespace CALBETOR.DeviceSDK.Examples
                             this.settings[setting.Key][prop.Key] = prop.Value;
                         }
                     }
+                    this.settingsToBeChanged.Clear();
                 }
             }
 

@@ -12,22 +12,15 @@ namespace CALBETOR.DeviceSDK.Extensions
         /// Calls NetConnect asynchronously.
         /// </summary>
         /// <param name="inet">The INetConnectDevice whose asynchronous NetConnect method will be called.</param>
-        internal static void NetBeginConnect(this INetConnectDevice inet)
+        /// <returns>The connect task; a failed connect faults it with the device's exception.</returns>
+        internal static Task NetBeginConnect(this INetConnectDevice inet)
         {
-            // Fire-and-forget: the task is not returned, so callers learn the outcome only through
-            // the device's events.
-            Task.Factory.StartNew(
+            // The task is returned, so callers learn of a failed connect from it, and of a
+            // successful one through the device's events as well.
+            return Task.Factory.StartNew(
             () =>
             {
-                try
-                {
-                    // Exceptions are swallowed, so a failed connect raises no event and leaves no
-                    // trace.
-                    inet.NetConnect();
-                }
-                catch (Exception)
-                {
-                }
+                inet.NetConnect();
             }
             );
         }

@@ -390,9 +390,10 @@ namespace CALBETOR.DeviceSDK.FiberDefenderDevice
         /// <returns></returns>
         public bool NetPing()
         {
+            // A response left from an earlier ping or the upkeep pings is cleared first, so only
+            // an answer to this ping ends the wait of OperationTimeout_ms.
+            m_PingResponseWait.Reset();
             m_FD34x.Ping();
-            // Waits OperationTimeout_ms; a late response still sets the event and would satisfy
-            // the next ping immediately.
             if (m_PingResponseWait.WaitOne(this.OperationTimeout_ms))
             {
                 //device should host the ping response event

@@ -320,16 +320,9 @@ namespace CALBETOR.DeviceSDK.MOXA
         /// <returns></returns>
         public bool ReadDigitalInput(int inputIndex)
         {
-            try
-            {
-                // Any exception, including an out-of-range index or a lost connection, is reported
-                // as a false input rather than thrown.
-                return m_IoLogic.ReadInput(inputIndex);
-            }
-            catch
-            {
-                return false;
-            }
+            // An out-of-range index or a lost connection throws, as CheckDigitalOutput does, so no
+            // input is reported off that was not read.
+            return m_IoLogic.ReadInput(inputIndex);
         }
         #endregion
         #region IDigitalOutputDevice Method Overrides
@@ -340,7 +333,7 @@ namespace CALBETOR.DeviceSDK.MOXA
         /// <returns></returns>
         public bool CheckDigitalOutput(int outputIndex)
         {
-            // Unlike ReadDigitalInput, exceptions from the unit propagate to the caller here.
+            // As in ReadDigitalInput, exceptions from the unit propagate to the caller here.
             return m_IoLogic.ReadOutput(outputIndex);
         }
 
