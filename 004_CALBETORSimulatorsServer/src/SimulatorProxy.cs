@@ -69,8 +69,8 @@ namespace CALBETOR.Simulators.Server
 
         public Simulator GetSimulatorByName(string name)
         {
-            // The name goes into the query unescaped, with the same rule as the address lookups.
-            string address = "galnevel/simulatorcontrol/simulator?name=" + name;
+            // The name is escaped, so a name with '&' or '#' reaches the server whole.
+            string address = "galnevel/simulatorcontrol/simulator?name=" + Uri.EscapeDataString(name);
 
             HttpResponseMessage response = client.GetAsync(address).Result;  // Blocking call
             response.EnsureSuccessStatusCode();
