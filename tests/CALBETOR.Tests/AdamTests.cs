@@ -30,11 +30,16 @@ namespace CALBETOR.Tests
 
         public AdamTests() { m_Finder.RegisterFactory(m_Factory); }
 
+        /// <summary>The factory's supervisor, which it starts (UDP 1025) and has no Stop for.</summary>
+        private AdamSupervisor Supervisor
+        {
+            get { return (AdamSupervisor)typeof(Adam6060DeviceFactory).GetField("m_Supervisor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_Factory); }
+        }
+
         public void Dispose()
         {
             m_Module.Remove();
-            // The factory starts its supervisor (UDP 1025) and has no Stop of its own.
-            ((AdamSupervisor)typeof(Adam6060DeviceFactory).GetField("m_Supervisor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_Factory)).Stop();
+            Supervisor.Stop();
         }
 
         private INetConnectDevice ScanAndConnect()
@@ -72,24 +77,57 @@ namespace CALBETOR.Tests
             Assert.Equal(RelayStatus.Open, relays.CheckRelay(4));
         }
 
+        /// <summary>
+        /// Sends a P2P datagram with channels 0-5 valid and the given ones on, and gives the change
+        /// it raises, or null.
+        /// </summary>
+        private static DigitalChangedEventArgs P2PChange(IDigitalInputDevice device, int port, byte on)
+        {
+            DigitalChangedEventArgs change = null;
+            var changed = new ManualResetEventSlim();
+            EventHandler<DigitalChangedEventArgs> handler = (s, e) => { change = e; changed.Set(); };
+            device.DigitalInputChangedEvent += handler;
+            var data = new byte[29];
+            Encoding.ASCII.GetBytes("#01RdFFFF").CopyTo(data, 0);
+            // Each mask is four bytes, channel 0 in the lowest bit of the last one.
+            data[12] = 0x3F; // channels 0-5 valid
+            data[24] = on;
+
+            using (var client = new UdpClient())
+                client.Send(data, data.Length, "127.0.0.1", port);
+
+            changed.Wait(10000);
+            device.DigitalInputChangedEvent -= handler;
+            return change;
+        }
+
         [Fact]
         public void P2PDatagramRaisesInputChange()
         {
-            var device = (IDigitalInputDevice)ScanAndConnect();
-            DigitalChangedEventArgs change = null;
-            var changed = new ManualResetEventSlim();
-            device.DigitalInputChangedEvent += (s, e) => { change = e; changed.Set(); };
-            var data = new byte[29];
-            Encoding.ASCII.GetBytes("#01RdFFFF").CopyTo(data, 0);
-            data[12] = 0x3F; // channels 0-5 valid
-            data[21] = 0x04; // channel 2 on
+            var change = P2PChange((IDigitalInputDevice)ScanAndConnect(), 1025, 0x04);
 
-            using (var client = new UdpClient())
-                client.Send(data, data.Length, "127.0.0.1", 1025);
-
-            Assert.True(changed.Wait(20000));
             Assert.Equal(2, change.InputIndex);
             Assert.True(change.NewValue);
+        }
+
+        [Fact]
+        public void P2PPortInUseKeepsTheCurrentOneAndAStoppedSupervisorTakesTheNewOneAtStart()
+        {
+            var device = (IDigitalInputDevice)ScanAndConnect();
+            using (var holder = new UdpClient(new IPEndPoint(IPAddress.Any, 0)))
+            {
+                Assert.False(Supervisor.SetP2PPort(((IPEndPoint)holder.Client.LocalEndPoint).Port));
+                Assert.Equal(1, P2PChange(device, 1025, 0x02).InputIndex);
+            }
+
+            int port;
+            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Any, 0)))
+                port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            Supervisor.Stop();
+            Assert.True(Supervisor.SetP2PPort(port));
+            Supervisor.Start();
+            Assert.Equal(port, Supervisor.P2PPort);
+            Assert.Equal(3, P2PChange(device, port, 0x0A).InputIndex);
         }
 
         [Fact]

@@ -2,7 +2,13 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using CALBETOR.DeviceCommunicationLibrary.IDC100;
+using CALBETOR.DeviceCommunicationLibrary.Virtual_Devices;
 using CALBETOR.DeviceSDK;
 using CALBETOR.DeviceSDK.FiberDefenderDevice;
 using CALBETOR.DeviceSDK.Input;
@@ -159,6 +165,29 @@ namespace CALBETOR.Tests
             m_Fixture.Unit.Update(new Simulator() { Hyperzones = new[] { new Hyperzone() { Zones = new[] { new Channel(), new Channel() { Alarm = true } } } } });
             Assert.True(UnitFixture.WaitFor(() => zoneEvents.Any(e => e.Type == AlarmType.Alarm)));
         }
+
+        [Fact]
+        public void HyperzoneReportsNamingItselfChangeItsStateWithAnEvent()
+        {
+            Func<string, string, string, string, string> report = (root, state, communication, time) => "<" + root + "><" +
+                (root == "DeviceStatusReport" ? "Device" : "Platform") + "Identification><DeviceName>HZ</DeviceName><DeviceType>Hyperzone</DeviceType></" +
+                (root == "DeviceStatusReport" ? "Device" : "Platform") + "Identification><Status><DeviceState>" + state + "</DeviceState><CommunicationState>" +
+                communication + "</CommunicationState><UpdateTime>" + time + "</UpdateTime></Status></" + root + ">";
+            var hyperzone = new APUHyperZone(null, XElement.Parse(report("PlatformStatusReport", "Secure", "OK", "2012-01-01T00:00:00")));
+            int events = 0;
+            hyperzone.ChannelStateChangedEvent += (o, e) => Interlocked.Increment(ref events);
+
+            hyperzone.UpdateStatus(XElement.Parse(report("DeviceStatusReport", "Fault", "Fail", "2012-01-02T00:00:00")));
+            Assert.Equal("Fault", hyperzone.State);
+            Assert.False(hyperzone.IsCommunicating);
+            Assert.Equal(new DateTime(2012, 1, 2), hyperzone.LastUpdate);
+
+            hyperzone.UpdateStatus(XElement.Parse(report("PlatformStatusReport", "Secure", "OK", "2012-01-03T00:00:00")));
+            Assert.Equal("Secure", hyperzone.State);
+            Assert.True(hyperzone.IsCommunicating);
+            Assert.Equal(new DateTime(2012, 1, 3), hyperzone.LastUpdate);
+            Assert.Equal(2, events);
+        }
     }
 
     [Collection(LoopbackUnitCollection.Name)]
@@ -168,6 +197,97 @@ namespace CALBETOR.Tests
         public void NothingListeningAtThePortGivesNoDevice()
         {
             Assert.Null(new FiberDefenderAPUDeviceFactory().DeviceWithPortAt(UnitFixture.Loopback, 20999));
+        }
+
+        [Fact]
+        public void UnitAnswersEveryMessageOfOneReadAndPassesOverThoseWithoutMessageType()
+        {
+            var unit = new APUSimulator(new Simulator() { Name = "APU6", IPAddress = "127.0.0.1", Port = 20601, Channels = new[] { new Channel() { Name = "CH1" } } });
+            unit.Start();
+            try
+            {
+                using (var client = new TcpClient("127.0.0.1", 20601))
+                {
+                    string noType = XMLHelper.XML_Declaration + "<{0}><DeviceIdentification><DeviceName>{1}</DeviceName></DeviceIdentification>" +
+                        "<Command><SimpleCommand>Ping</SimpleCommand></Command></{0}>\r\n";
+                    byte[] messages = Encoding.ASCII.GetBytes(string.Format(noType, "CommandMessage", "APU6") + string.Format(noType, "DeviceConfiguration", "APU6.CH1") +
+                        XMLHelper.PingMessage("other") + XMLHelper.PingMessage("APU6"));
+                    NetworkStream stream = client.GetStream();
+                    stream.Write(messages, 0, messages.Length);
+
+                    // The unit answers a ping of another name Failed and one of its own OK.
+                    stream.ReadTimeout = 20000;
+                    var replies = new StringBuilder();
+                    var buffer = new byte[4096];
+                    int read;
+                    while (!(replies.ToString().Contains("Status=\"Failed\"") && replies.ToString().Contains("Status=\"OK\"")) && (read = stream.Read(buffer, 0, buffer.Length)) > 0)
+                        replies.Append(Encoding.ASCII.GetString(buffer, 0, read));
+                    Assert.Contains("Status=\"Failed\"", replies.ToString());
+                    Assert.Contains("Status=\"OK\"", replies.ToString());
+                }
+            }
+            finally
+            {
+                unit.Stop();
+            }
+        }
+
+        [Fact]
+        public void ActiveUnitStoppedDuringItsWaitNeverConnects()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var unit = new APUSimulator(new Simulator() { Name = "APU7", IPAddress = "127.0.0.1", Port = 20701, ActiveConnect = true,
+                    RemoteIP = "127.0.0.1", RemotePort = ((IPEndPoint)listener.LocalEndpoint).Port });
+                unit.Start();
+                unit.Stop();
+
+                // The unit's first connect would come after its five second wait.
+                Thread.Sleep(6500);
+                Assert.False(listener.Pending());
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void PingAnswerBehindAnotherMessageInOneChunkFindsTheUnit()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                // A unit that answers the check's ping with an OK and a Failed ping response in one write.
+                Func<string, string> response = status =>
+                {
+                    XElement ping = ICDMessages.GetPingResponse("APU8");
+                    ping.Attribute(ICDMessages.ATTRIBUTE_STATUS).Value = status;
+                    return ICDMessages.GetXElementStringWithDeclaration(ping);
+                };
+                Task unit = Task.Run(() =>
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    {
+                        NetworkStream stream = client.GetStream();
+                        var buffer = new byte[4096];
+                        stream.Read(buffer, 0, buffer.Length);
+                        byte[] replies = Encoding.ASCII.GetBytes(response(ICDMessages.STATUS_OK) + response(ICDMessages.STATUS_FAILED));
+                        stream.Write(replies, 0, replies.Length);
+                        while (stream.Read(buffer, 0, buffer.Length) > 0) { }
+                    }
+                });
+
+                Assert.NotNull(new FiberDefenderAPUDeviceFactory().DeviceWithPortAt(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port, 10000));
+                Assert.True(unit.Wait(10000));
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]

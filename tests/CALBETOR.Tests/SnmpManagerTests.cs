@@ -146,6 +146,25 @@ namespace CALBETOR.Tests
         }
 
         [Fact]
+        public void IntegersJustPastAnOctetBoundaryDecodeAsEncoded()
+        {
+            foreach (long value in new long[] { -32769, -32768, -129, -128, 128, 32768 })
+            {
+                var decoded = new IntegerField();
+                decoded.BuildFromBytes(new IntegerField(value).GetBytes(), 0);
+                Assert.Equal(value, decoded.Value);
+            }
+        }
+
+        [Fact]
+        public void RequestIdsTakenAtOnceAreUnique()
+        {
+            var ids = new ConcurrentBag<int>();
+            System.Threading.Tasks.Parallel.For(0, 200000, i => ids.Add(SNMPServer.GetUniqueRequestID()));
+            Assert.Equal(ids.Count, ids.Distinct().Count());
+        }
+
+        [Fact]
         public void LoopbackIfOperStatusIsUp()
         {
             var status = Reply<InterfaceStatusEventArgs>(h => m_Manager.IfOperStatusReceivedEvent += h,

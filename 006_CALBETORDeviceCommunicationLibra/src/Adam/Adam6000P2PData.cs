@@ -174,10 +174,13 @@ namespace CALBETOR.DeviceCommunicationLibrary.Adam {
 
             //parse/convert the data bytes into a digital input bitset
             System.Buffer.BlockCopy(data, DI_DATA_START_INDEX, bytesMask, 0, 4);
+            // Ordered as the validity mask is, so channel 0 is the lowest bit of the last byte.
+            System.Array.Reverse(bytesMask);
             this.arrDIStatus = new BitArray(bytesMask);
 
             //parse/convert the data bytes into a change-of-state input bitset
             System.Buffer.BlockCopy(data, COS_DATA_START_INDEX, bytesMask, 0, 4);
+            System.Array.Reverse(bytesMask);
             this.arrCOS = new BitArray(bytesMask);
         }
 

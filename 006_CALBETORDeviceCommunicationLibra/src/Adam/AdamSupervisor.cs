@@ -103,25 +103,32 @@ namespace CALBETOR.DeviceCommunicationLibrary.Adam
         public bool SetP2PPort(int p2pPort)
         {
             bool result = true;
+            UDPServer oldServer = m_AdamP2PServer;
+            bool running = oldServer.IsRunning;
             try
             {
                 // The preferred port is stored even if binding fails, so the P2PPort getter
                 // reports it once the server is no longer running.
                 m_PreferredP2PPort = p2pPort;
 
-                if (m_AdamP2PServer.IsRunning)
-                {
+                // A stopped supervisor takes the new port too, so its next Start listens on it.
+                if (running)
                     m_AdamP2PServer.Stop();
-                    // The handler is moved off the old server before the new one is fetched, so a
-                    // server that UDPManager shares does not get a second subscription.
-                    m_AdamP2PServer.ReceivedDataEvent -= OnAdamP2PServerReceivedDataEvent;
-                    m_AdamP2PServer = UDPManager.GetServer(p2pPort);
-                    m_AdamP2PServer.ReceivedDataEvent += OnAdamP2PServerReceivedDataEvent;
+                // The handler is moved off the old server before the new one is fetched, so a
+                // server that UDPManager shares does not get a second subscription.
+                m_AdamP2PServer.ReceivedDataEvent -= OnAdamP2PServerReceivedDataEvent;
+                m_AdamP2PServer = UDPManager.GetServer(p2pPort);
+                m_AdamP2PServer.ReceivedDataEvent += OnAdamP2PServerReceivedDataEvent;
+                if (running)
                     m_AdamP2PServer.Start();
-                }
             }
             catch (SocketException)
             {
+                // The server stays on the current port.
+                m_AdamP2PServer.ReceivedDataEvent -= OnAdamP2PServerReceivedDataEvent;
+                m_AdamP2PServer = oldServer;
+                m_AdamP2PServer.ReceivedDataEvent += OnAdamP2PServerReceivedDataEvent;
+                m_AdamP2PServer.Start();
                 result = false;
             }
 

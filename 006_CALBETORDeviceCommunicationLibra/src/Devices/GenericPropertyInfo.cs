@@ -50,8 +50,8 @@ namespace CALBETOR.DeviceCommunicationLibrary.Devices {
         /// </summary>
         /// <returns></returns>
         public override string ValueToString() {
-            // Throws NullReferenceException when T is a reference type and Value is null.
-            return Value.ToString();
+            // A reference type Value that is still null gives the empty text of PropertyInfo.
+            return Value == null ? base.ValueToString() : Value.ToString();
         }
     }
 }

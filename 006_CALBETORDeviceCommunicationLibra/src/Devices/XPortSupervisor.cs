@@ -84,10 +84,14 @@ namespace CALBETOR.DeviceCommunicationLibrary.Devices {
                 //we don't already know about this device...
                 DeviceFoundEvent += OnDeviceFoundEvent;
                 Command query = new QueryFirmwareVersionCommand();
+                // A signal left from an earlier call is cleared before the query goes out.
+                m_FoundDeviceResetEvent.Reset();
+                int deadline = Environment.TickCount + timeout_ms;
                 m_XPortServer.Send(query, ipAddress);
                 // The AutoResetEvent is shared and signalled by any device found, so the wait can
-                // end for a different device; the Get that follows confirms the one asked for.
-                if (m_FoundDeviceResetEvent.WaitOne(timeout_ms)) {
+                // end for a different device; the Get that follows confirms the one asked for, or
+                // the wait goes on for the rest of the timeout.
+                while (m_FoundDeviceResetEvent.WaitOne(Math.Max(0, deadline - Environment.TickCount))) {
                     device = DeviceDB.Get(uid);
                     if (device != null && device is XPortDevice) {
                         // we successfully created the device!

@@ -76,6 +76,8 @@ namespace CALBETOR.DeviceCommunicationLibrary.MOXA
             iReturn = MXIO_CS.MXIO_GetModuleType(m_ConnectionHandle[0], 0, usModuleType);
             if (iReturn != MXIO_CS.MXIO_OK)
             {
+                // The connection made above is closed again.
+                MXIO_CS.MXEIO_Disconnect(m_ConnectionHandle[0]);
                 throw new Exception(MoxaIoLogic.CheckErr(iReturn, "Connect - GetModuleType"));
             }
 
@@ -367,6 +369,8 @@ namespace CALBETOR.DeviceCommunicationLibrary.MOXA
             int iReturn = MXIO_CS.E1K_DIO_GetIOModes(m_ConnectionHandle[0], 0, NumberOfIOChannels, value);
             if (iReturn != MXIO_CS.MXIO_OK)
             {
+                // Called from Connect only: the connection it made is closed again.
+                MXIO_CS.MXEIO_Disconnect(m_ConnectionHandle[0]);
                 throw new Exception(MoxaIoLogic.CheckErr(iReturn, "GetIOModes"));
             }
 

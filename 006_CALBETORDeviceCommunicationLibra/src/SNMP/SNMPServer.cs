@@ -302,10 +302,14 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// </remarks>
         public static int GetUniqueRequestID()
         {
-            System.Threading.Interlocked.Increment(ref s_NextRequestID);
-            // After the increment, a counter at int.MaxValue is reset to 0. The value returned is
-            // the counter as read before that reset, so int.MaxValue can still be handed out once.
-            return System.Threading.Interlocked.CompareExchange(ref s_NextRequestID, 0, int.MaxValue);
+            // The increment and the read are one step under the lock, so no two callers get the same ID.
+            lock (s_GetUniqueRequestIDLock)
+            {
+                System.Threading.Interlocked.Increment(ref s_NextRequestID);
+                // After the increment, a counter at int.MaxValue is reset to 0. The value returned is
+                // the counter as read before that reset, so int.MaxValue can still be handed out once.
+                return System.Threading.Interlocked.CompareExchange(ref s_NextRequestID, 0, int.MaxValue);
+            }
         }
 	}
 }

@@ -82,9 +82,9 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
 
             //1. Determine how many bytes this value will consume
             int octets = 1;
-            // Math.Abs throws OverflowException for long.MinValue, so that value cannot be encoded
-            // here.
-            long longval = Math.Abs(integer);
+            // A negative value is measured by its complement (-1 - value), which has the same
+            // octet needs as that positive value, and long.MinValue is measured too.
+            long longval = (integer < 0) ? ~integer : integer;
             // Each extra octet covers 8 more bits of magnitude. The loop stops at 128 so the
             // sign-bit case can be handled next.
             while (longval > 128)
@@ -92,9 +92,10 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
                 octets++;
                 longval >>= 8;
             }
-            // A positive value whose top byte would be 0x80 needs a leading zero byte, or it would
-            // decode as negative. For example 128 becomes {0x00, 0x80}, while -128 stays {0x80}.
-            if (longval == 128 && integer > 0)
+            // A value whose top byte would be 0x80 needs a leading sign byte, or it would decode
+            // with the other sign. For example 128 becomes {0x00, 0x80} and -129 {0xFF, 0x7F},
+            // while -128 (complement 127) stays {0x80}.
+            if (longval == 128)
             {
                 octets++;
             }

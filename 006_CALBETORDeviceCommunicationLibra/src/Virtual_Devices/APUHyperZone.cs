@@ -20,9 +20,9 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
         //Public Properties
         public String Name { get; private set; }
         public String Type { get; private set; }
-        public String State { get; private set; }
-        public Boolean IsCommunicating { get; private set; }
-        public DateTime LastUpdate { get; private set; }
+        public String State { get { return m_State; } private set { m_State = value; } }
+        public Boolean IsCommunicating { get { return m_Communicating; } private set { m_Communicating = value; } }
+        public DateTime LastUpdate { get { return m_Time; } private set { m_Time = value; } }
         public Dictionary<String, String> this[String i] { get { lock (m_Configuration) { return m_Configuration[i]; } } }
         public Dictionary<String, Dictionary<String, String>> Configuration { get { lock (m_Configuration) { return m_Configuration; } } }
         public Dictionary<String, IAPUChannel> Zones { get { return m_Zones; } }
@@ -101,14 +101,15 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
 
             var statusReport = xElement.Element("Status");
 
-            // These set the backing fields, which the public properties do not read, so this
-            // platform state is not visible through State, IsCommunicating or LastUpdate and no
-            // state event is raised for it.
+            // These set the backing fields of State, IsCommunicating and LastUpdate, and the state
+            // event is raised for the platform before its zones report.
             m_State = statusReport.Element("DeviceState").Value;
             m_Time = DateTime.Parse(statusReport.Element("UpdateTime").Value);
 
             if (statusReport.Element("CommunicationState").Value == "Fail") { m_Communicating = false; } 
             else if (statusReport.Element("CommunicationState").Value == "OK") { m_Communicating = true; }
+
+            ChannelStateChangedEvent.SafeInvoke(this, new StateChangedEventArgs(m_State, m_Communicating, m_Time));
 
             // Nested zone reports are routed by name and each zone raises its own state change,
             // which OnZoneChannelStateChangedEvent copies into this object.
@@ -129,8 +130,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
             var detection = xElement.Element("Detection");
 
             var newState = statusReport.Element("DeviceState").Value;
-            // As in UpdatePSR, only the backing fields are written; the event still carries the
-            // new values.
+            // As in UpdatePSR, the backing fields of the properties are written before the event.
             m_Time = DateTime.Parse(statusReport.Element("UpdateTime").Value);
             m_State = newState;
 

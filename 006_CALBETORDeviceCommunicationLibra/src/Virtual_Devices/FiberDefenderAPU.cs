@@ -298,7 +298,8 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
             // declaration.
             strData = strData.TrimStart('\r', '\n');
 
-            if (strData == String.Empty)
+            // With nothing new, a message still buffered from an earlier chunk is taken.
+            if (strData == String.Empty && m_MessageBuffer.Length == 0)
             {
                 return;
             }
@@ -328,8 +329,8 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
                     // There are two start sequences.
                     // Get the first message and attempt to process it.
                     strData = strData.Substring(0, index);
-                    // Only the first message is removed; the rest stays buffered until the next
-                    // chunk arrives.
+                    // Only the first message is removed; the rest stays buffered and is taken
+                    // once this one is handled.
                     m_MessageBuffer.Remove(0, strData.Length);
 
                     try
@@ -368,6 +369,10 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
             }
 
             ReceivedXmlDataEvent.SafeInvoke(this, new XMLRecievedEventArgs(xElement));
+
+            // One chunk can hold more than one message: the next one in the buffer is taken now,
+            // not when more data arrives.
+            OnReceivedDataEvent(sender, new NetworkDataReceivedEventArgs(new byte[0], args.SenderIP, args.RemotePort, args.LocalPort, args.TimeReceived));
         }
 
         // This is only in place to circumvent the weirdness that occurs when an event from
@@ -741,8 +746,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
                         numberOfPings = ++m_CurrentNumberOfFailedPings;
                     }
 
-                    // The counter is not reset when the connection drops, so a failure after
-                    // reconnecting may drop the link sooner.
+                    // DropConnection resets the counter, so a restored connection starts afresh.
                     if (numberOfPings >= m_MaximumNumberOfFailedPingsBeforeConnectionDropped)
                     {
                         DropConnection();
@@ -766,6 +770,10 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
                 // CommunicationFailure and does not raise a second drop event.
                 DeviceStatus = DeviceStatuses.CommunicationFailure;
                 m_PingKeepup.Stop();
+                lock (m_CurrentNumberOfFailedPingsLockObject)
+                {
+                    m_CurrentNumberOfFailedPings = 0;
+                }
                 if (m_TCPLink != null)
                 {
                     m_TCPLink.Disconnect();
