@@ -79,7 +79,7 @@ namespace CALBETOR.Tests
 
         /// <summary>
         /// Sends a P2P datagram with channels 0-5 valid and the given ones on, and gives the change
-        /// it raises, or null.
+        /// it raises.
         /// </summary>
         private static DigitalChangedEventArgs P2PChange(IDigitalInputDevice device, int port, byte on)
         {
@@ -96,7 +96,7 @@ namespace CALBETOR.Tests
             using (var client = new UdpClient())
                 client.Send(data, data.Length, "127.0.0.1", port);
 
-            changed.Wait(10000);
+            Assert.True(changed.Wait(20000));
             device.DigitalInputChangedEvent -= handler;
             return change;
         }
