@@ -31,7 +31,7 @@ namespace CALBETOR.Tests
             var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(root.FullName, "CALBETOR.sln")))
                 root = root.Parent;
-            m_Process = Process.Start(new ProcessStartInfo("mono", Path.Combine(root.FullName, "004_CALBETORSimulatorsServer/bin/Debug/net48/CALBETOR.Simulators.Server.exe"))
+            m_Process = Process.Start(new ProcessStartInfo("mono", Path.Combine(root.FullName, "CALBETOR.Simulators.Server/bin/Debug/net48/CALBETOR.Simulators.Server.exe"))
             { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
             var started = Task.Run(() =>
             {
