@@ -17,7 +17,7 @@ namespace CALBETOR.Simulators.Client.Resources
             {
                 if (s_ResourceMan == null)
                 {
-                    s_ResourceMan = new global::System.Resources.ResourceManager("CALBETOR.Simulators.Client.src.Resources.Strings", typeof(Strings).Assembly);
+                    s_ResourceMan = new global::System.Resources.ResourceManager("CALBETOR.Simulators.Client.Resources.Strings", typeof(Strings).Assembly);
                 }
                 return s_ResourceMan;
             }
