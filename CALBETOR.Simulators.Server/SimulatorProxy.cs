@@ -70,9 +70,9 @@ namespace CALBETOR.Simulators.Server
         public Simulator GetSimulatorByName(string name)
         {
             // The name is escaped, so a name with '&' or '#' reaches the server whole.
-            string address = "galnevel/simulatorcontrol/simulator?name=" + Uri.EscapeDataString(name);
+            string url = "galnevel/simulatorcontrol/simulator?name=" + Uri.EscapeDataString(name);
 
-            HttpResponseMessage response = client.GetAsync(address).Result;  // Blocking call
+            HttpResponseMessage response = client.GetAsync(url).Result;  // Blocking call
             response.EnsureSuccessStatusCode();
             return response.Content.ReadAsAsync<Simulator>().Result;
         }
@@ -105,10 +105,10 @@ namespace CALBETOR.Simulators.Server
         {
             ObjectContent<Simulator> content = new ObjectContent<Simulator>(simulator, new JsonMediaTypeFormatter());
             content.LoadIntoBufferAsync().Wait();  // sent with a Content-Length: Mono's self-host is slow to read a chunked body
-            Task<HttpResponseMessage> postTask = client.PutAsync("galnevel/simulatorcontrol/simulator", content);
-            postTask.Wait();
-            if (postTask.IsCompleted && !postTask.IsCanceled && !postTask.IsFaulted)
-                return postTask.Result.IsSuccessStatusCode;
+            Task<HttpResponseMessage> putTask = client.PutAsync("galnevel/simulatorcontrol/simulator", content);
+            putTask.Wait();
+            if (putTask.IsCompleted && !putTask.IsCanceled && !putTask.IsFaulted)
+                return putTask.Result.IsSuccessStatusCode;
             else
                 throw new OperationCanceledException();
         }
@@ -116,10 +116,10 @@ namespace CALBETOR.Simulators.Server
         public bool DeleteSimulator(Simulator simulator)
         {
             // Only the Id is sent; the other fields of the simulator are ignored.
-            Task<HttpResponseMessage> postTask = client.DeleteAsync(string.Format("galnevel/simulatorcontrol/simulator/{0}",simulator.Id));
-            postTask.Wait();
-            if (postTask.IsCompleted && !postTask.IsCanceled && !postTask.IsFaulted)
-                return postTask.Result.IsSuccessStatusCode;
+            Task<HttpResponseMessage> deleteTask = client.DeleteAsync(string.Format("galnevel/simulatorcontrol/simulator/{0}",simulator.Id));
+            deleteTask.Wait();
+            if (deleteTask.IsCompleted && !deleteTask.IsCanceled && !deleteTask.IsFaulted)
+                return deleteTask.Result.IsSuccessStatusCode;
             else
                 throw new OperationCanceledException();
         }
