@@ -92,8 +92,7 @@ namespace CALBETOR.Simulators
 
             // UDP queries are always received on the XPort data port, independent of the TCP port
             // passed in.
-            int udpPort = XPORT_DATA_PORT;
-            m_UdpServer = new UDPServerForSpecificIP(udpPort, localIPToBind);
+            m_UdpServer = new UDPServerForSpecificIP(XPORT_DATA_PORT, localIPToBind);
             m_TcpServer = new TCPServerForSpecificIP();
             m_ICD100MessageBuffer = new StringBuilder(1024);
 
