@@ -36,7 +36,7 @@ namespace CALBETOR.Simulators.Client.ViewModel
         /// </summary>
         private string m_ServerAddress = "localhost";
 
-        private int m_ServerPort = 8180;
+        private int m_ServerPort = SimulatorConstants.SimulatorServerDefaultPort;
 
         #endregion
 
