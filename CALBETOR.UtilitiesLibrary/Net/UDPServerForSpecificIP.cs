@@ -432,7 +432,7 @@ namespace CALBETOR.UtilitiesLibrary.Net
         {
             int bytesRead;
             SocketStateObject so = (SocketStateObject)ar.AsyncState;
-            IPEndPoint endPoint = new IPEndPoint(IPAddress.Any, 0);
+            IPEndPoint endPoint = new IPEndPoint(IPAddress.Any, AnyPort);
             EndPoint remoteEP = endPoint;
 
             m_RWRunningLock.EnterReadLock();
@@ -618,7 +618,7 @@ namespace CALBETOR.UtilitiesLibrary.Net
             if (dataToSend == null || remoteIP == null) throw new ArgumentNullException();
 
             UdpClient client = new UdpClient();
-            IPEndPoint testEP = new IPEndPoint(IPAddress.Any, 0);
+            IPEndPoint testEP = new IPEndPoint(IPAddress.Any, AnyPort);
             int localPort;
 
             try
