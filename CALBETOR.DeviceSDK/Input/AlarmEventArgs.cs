@@ -19,14 +19,14 @@ namespace CALBETOR.DeviceSDK.Input
       public string ChildDeviceName { get; private set; }
 
       /// <summary>
-      /// Parameter names do not match what they set: alarmName fills Device, status fills Type and
-      /// type fills Status.
+      /// Only the device is required; the type defaults to Alarm and the status to
+      /// AlarmInstant.
       /// </summary>
-      public AlarmEventArgs(IGeneralDevice alarmName, AlarmType status = AlarmType.Alarm, AlarmStatus type = AlarmStatus.AlarmInstant, DateTime time = default(DateTime),  string childDeviceName = null)
+      public AlarmEventArgs(IGeneralDevice device, AlarmType type = AlarmType.Alarm, AlarmStatus status = AlarmStatus.AlarmInstant, DateTime time = default(DateTime),  string childDeviceName = null)
       {
-        this.Device = alarmName;
-        this.Type = status;
-        this.Status = type;
+        this.Device = device;
+        this.Type = type;
+        this.Status = status;
         // Default time is DateTime.MinValue, not the current time.
         this.Time = time;
         // Null when the event is for the device itself rather than a named channel.
