@@ -153,7 +153,7 @@ namespace CALBETOR.DeviceSDK.FiberDefenderDevice
 
             // This is the default time, in milliseconds, that EndChangeConfig, GetAllSettings and
             // GetSetting wait for the APU to answer. A caller can change it through the property.
-            this.OperationTimeout_ms = 5000;
+            this.OperationTimeout_ms = DeviceCommunicationLibrary.CALBETORConstants.DefaultOperationTimeout_ms;
 
             // Initializes child devices if this is a hyper zone channel
             if (this.m_Channel is DeviceCommunicationLibrary.Virtual_Devices.APUHyperZone)

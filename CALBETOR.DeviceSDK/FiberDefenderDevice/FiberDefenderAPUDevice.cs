@@ -300,7 +300,7 @@ namespace CALBETOR.DeviceSDK.FiberDefenderDevice
         #endregion
 
         #region Constructor
-        public FiberDefenderAPUDevice(FiberDefenderAPU fd, int timeout_ms = 5000)
+        public FiberDefenderAPUDevice(FiberDefenderAPU fd, int timeout_ms = DeviceCommunicationLibrary.CALBETORConstants.DefaultOperationTimeout_ms)
         {
             this.CanConnect = true;
             this.CanPing = true;
@@ -361,7 +361,7 @@ namespace CALBETOR.DeviceSDK.FiberDefenderDevice
             m_FD34x.Connect();
 
             //Wait for the first status update from the unit before returning.
-            if (m_FirstStatusUpdateReceived.Wait(140000))
+            if (m_FirstStatusUpdateReceived.Wait(DeviceCommunicationLibrary.CALBETORConstants.APUXMLConnectionTimeout_ms))
             {
                 this.NetConnectedEvent.SafeInvoke<EventArgs>(this, EventArgs.Empty);
 
@@ -616,7 +616,7 @@ namespace CALBETOR.DeviceSDK.FiberDefenderDevice
                         {
                             // Tasks add from the thread pool, so the shared list is locked.
                             lock (devices)
-                                devices.Add(new FiberDefenderDevice.FiberDefenderAPUDevice(apu, 5000));
+                                devices.Add(new FiberDefenderDevice.FiberDefenderAPUDevice(apu, DeviceCommunicationLibrary.CALBETORConstants.DefaultOperationTimeout_ms));
                         }
                     }
                     catch (Exception)
@@ -699,7 +699,7 @@ namespace CALBETOR.DeviceSDK.FiberDefenderDevice
             }
             else
             {
-                return new FiberDefenderDevice.FiberDefenderAPUDevice(api, 5000);
+                return new FiberDefenderDevice.FiberDefenderAPUDevice(api, DeviceCommunicationLibrary.CALBETORConstants.DefaultOperationTimeout_ms);
             }
         }
 
