@@ -96,13 +96,13 @@ namespace CALBETOR.DeviceSDK.Examples
             IAPUConfigDevice device = new ExampleDeviceClass();
 
             // This will yield a list of setting names
-            foreach (KeyValuePair<string, Dictionary<string, string>> temp in device.GetAllSettings())
+            foreach (KeyValuePair<string, Dictionary<string, string>> settingEntry in device.GetAllSettings())
             {
-                Console.WriteLine(temp.Key);
+                Console.WriteLine(settingEntry.Key);
 
-                foreach (KeyValuePair<string, string> temp2 in temp.Value)
+                foreach (KeyValuePair<string, string> propertyEntry in settingEntry.Value)
                 {
-                    Console.WriteLine("  Property: " + temp2.Key + " - Value: " + temp2.Value);
+                    Console.WriteLine("  Property: " + propertyEntry.Key + " - Value: " + propertyEntry.Value);
                 }
             }
 
@@ -142,13 +142,13 @@ namespace CALBETOR.DeviceSDK.Examples
 
             // Show settings
             // This will yield a list of setting names
-            foreach (KeyValuePair<string, Dictionary<string, string>> temp in device.GetAllSettings())
+            foreach (KeyValuePair<string, Dictionary<string, string>> settingEntry in device.GetAllSettings())
             {
-                Console.WriteLine(temp.Key);
+                Console.WriteLine(settingEntry.Key);
 
-                foreach (KeyValuePair<string, string> temp2 in temp.Value)
+                foreach (KeyValuePair<string, string> propertyEntry in settingEntry.Value)
                 {
-                    Console.WriteLine("  Property: " + temp2.Key + " - Value: " + temp2.Value);
+                    Console.WriteLine("  Property: " + propertyEntry.Key + " - Value: " + propertyEntry.Value);
                 }
             }
         }
