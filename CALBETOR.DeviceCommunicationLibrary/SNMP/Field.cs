@@ -47,7 +47,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         {
             // The byte at the offset must equal this field's type code, otherwise an SNMPException
             // is thrown.
-            FieldDataTypes dataType = (FieldDataTypes)data[(int)iOffset];
+            FieldDataTypes dataType = (FieldDataTypes)data[iOffset];
 
             if (dataType != FieldType)
             {
