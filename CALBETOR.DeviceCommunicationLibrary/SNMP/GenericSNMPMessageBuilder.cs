@@ -96,7 +96,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             message.PDU.RequestID = CALBETOR.DeviceCommunicationLibrary.SNMP.SNMPServer.GetUniqueRequestID();            
             // ".0" addresses the scalar instance, and the value is a NULL placeholder, since a get
             // request sends no value of its own.
-            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysDescr.0")), new NullField() as PrimitiveField));
+            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysDescr.0")), new NullField()));
             return message;
         }
 
@@ -113,7 +113,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             message.CommunityString = activeSecurityToken.ReadCommunityString;
             message.PDU.PDUType = PDUTypes.GetRequestPDU;
             message.PDU.RequestID = CALBETOR.DeviceCommunicationLibrary.SNMP.SNMPServer.GetUniqueRequestID();         
-            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysObjectID.0")), new NullField() as PrimitiveField));
+            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysObjectID.0")), new NullField()));
             return message;
         }
 
@@ -130,7 +130,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             message.CommunityString = activeSecurityToken.ReadCommunityString;
             message.PDU.PDUType = PDUTypes.GetRequestPDU;
             message.PDU.RequestID = CALBETOR.DeviceCommunicationLibrary.SNMP.SNMPServer.GetUniqueRequestID();            
-            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysUpTime.0")), new NullField() as PrimitiveField));
+            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysUpTime.0")), new NullField()));
             return message;
         }
 
@@ -147,7 +147,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             message.CommunityString = activeSecurityToken.ReadCommunityString;
             message.PDU.PDUType = PDUTypes.GetRequestPDU;
             message.PDU.RequestID = CALBETOR.DeviceCommunicationLibrary.SNMP.SNMPServer.GetUniqueRequestID();            
-            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysContact.0")), new NullField() as PrimitiveField));
+            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysContact.0")), new NullField()));
             return message;
         }
 
@@ -167,7 +167,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             message.PDU.RequestID = CALBETOR.DeviceCommunicationLibrary.SNMP.SNMPServer.GetUniqueRequestID();                     
             // The new text travels as the varbind value in a set request, and the reply echoes it,
             // so SysContactReceivedEvent also fires for a successful set.
-            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysContact.0")), new StringField(contactInfo) as PrimitiveField));
+            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysContact.0")), new StringField(contactInfo)));
             return message;
         }
 
@@ -184,7 +184,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             message.CommunityString = activeSecurityToken.ReadCommunityString;
             message.PDU.PDUType = PDUTypes.GetRequestPDU;
             message.PDU.RequestID = CALBETOR.DeviceCommunicationLibrary.SNMP.SNMPServer.GetUniqueRequestID();           
-            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysName.0")), new NullField() as PrimitiveField));
+            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysName.0")), new NullField()));
             return message;
         }
 
@@ -202,7 +202,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             message.CommunityString = activeSecurityToken.WriteCommunityString;
             message.PDU.PDUType = PDUTypes.SetRequestPDU;
             message.PDU.RequestID = CALBETOR.DeviceCommunicationLibrary.SNMP.SNMPServer.GetUniqueRequestID();                      
-            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysName.0")), new StringField(systemName) as PrimitiveField));
+            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysName.0")), new StringField(systemName)));
 
             return message;
         }
@@ -220,7 +220,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             message.CommunityString = activeSecurityToken.ReadCommunityString;
             message.PDU.PDUType = PDUTypes.GetRequestPDU;
             message.PDU.RequestID = CALBETOR.DeviceCommunicationLibrary.SNMP.SNMPServer.GetUniqueRequestID();            
-            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysLocation.0")), new NullField() as PrimitiveField));
+            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysLocation.0")), new NullField()));
 
             return message;
         }
@@ -239,7 +239,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             message.CommunityString = activeSecurityToken.WriteCommunityString;
             message.PDU.PDUType = PDUTypes.SetRequestPDU;
             message.PDU.RequestID = CALBETOR.DeviceCommunicationLibrary.SNMP.SNMPServer.GetUniqueRequestID();            
-            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysLocation.0")), new StringField(location) as PrimitiveField));
+            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("sysLocation.0")), new StringField(location)));
 
             return message;
         }
@@ -257,7 +257,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             message.CommunityString = activeSecurityToken.ReadCommunityString;
             message.PDU.PDUType = PDUTypes.GetRequestPDU;
             message.PDU.RequestID = CALBETOR.DeviceCommunicationLibrary.SNMP.SNMPServer.GetUniqueRequestID();         
-            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("ifNumber.0")), new NullField() as PrimitiveField));
+            message.PDU.Items.Add(new Varbind(new OIDField(m_mib.GetOID("ifNumber.0")), new NullField()));
 
             return message;
         }
@@ -279,7 +279,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             message.CommunityString = activeSecurityToken.ReadCommunityString;
             message.PDU.PDUType = PDUTypes.GetRequestPDU;
             message.PDU.RequestID = CALBETOR.DeviceCommunicationLibrary.SNMP.SNMPServer.GetUniqueRequestID();
-            message.PDU.Items.Add(new Varbind(new OIDField(operStatusOID), new NullField() as PrimitiveField));            
+            message.PDU.Items.Add(new Varbind(new OIDField(operStatusOID), new NullField()));            
             
             return message;
         }
