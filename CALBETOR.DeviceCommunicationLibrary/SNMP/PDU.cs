@@ -119,7 +119,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             byte[] vblist = PrependTypeAndLengthBytesToAssembleBytesList(fieldList);
 
             //Manually set the varbind header to 0x30, not 0xa4, the varbind headeris always 0x30
-            vblist[0] = 0x30;
+            vblist[0] = (byte)FieldDataTypes.Sequence;
 
             return vblist;
         }
@@ -173,7 +173,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             int iPos = iVarbindStart;
 
             //The varbindlist header must be 0x30
-            if (data[iVarbindStart] != 0x30)
+            if (data[iVarbindStart] != (byte)FieldDataTypes.Sequence)
             {
                 // The catch in SNMPServer relies on this throwing an SNMPException, so that a bad
                 // list is reported as non-SNMP data.
