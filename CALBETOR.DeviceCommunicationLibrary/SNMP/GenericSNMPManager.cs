@@ -62,7 +62,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
         /// <exception cref="System.InvalidOperationException">SNMPServer must be set before calling BroadcastRequestSysObjectID()</exception>
-        public int BroadcastRequestSysObjectID(int port = 161, SNMPSecurityToken securityToken = null)
+        public int BroadcastRequestSysObjectID(int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             if (this.SNMPServer == null)
             {
@@ -84,7 +84,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysDescr(String agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysDescr(String agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             // Only the first address that DNS returns is used, and if the name resolves to no
             // addresses the [0] index throws IndexOutOfRangeException.
@@ -97,7 +97,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysDescr(IPAddress agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysDescr(IPAddress agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             Message m = m_messageBuilder.GetSysDescrMessage(securityToken);
             // If SNMPServer is unset, SendMessage throws only after the message has been built, so
@@ -113,7 +113,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysObjectID(String agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysObjectID(String agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             return RequestSysObjectID(System.Net.Dns.GetHostAddresses(agentIP)[0], port, securityToken);
         }
@@ -125,7 +125,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysObjectID(IPAddress agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysObjectID(IPAddress agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             Message m = m_messageBuilder.GetSysObjectIDMessage(securityToken);
             SendMessage(m, agentIP, port);
@@ -139,7 +139,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysUpTime(String agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysUpTime(String agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             return RequestSysUpTime(System.Net.Dns.GetHostAddresses(agentIP)[0], port, securityToken);
         }
@@ -151,7 +151,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysUpTime(IPAddress agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysUpTime(IPAddress agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             Message m = m_messageBuilder.GetSysUpTimeMessage(securityToken);
             SendMessage(m, agentIP, port);
@@ -165,7 +165,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysContact(String agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysContact(String agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             return RequestSysContact(System.Net.Dns.GetHostAddresses(agentIP)[0], port, securityToken);
         }
@@ -177,7 +177,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysContact(IPAddress agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysContact(IPAddress agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             Message m = m_messageBuilder.GetSysContactMessage(securityToken);
             SendMessage(m, agentIP, port);
@@ -193,7 +193,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int SetSysContact(String contactInfo, String agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int SetSysContact(String contactInfo, String agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             // There is no length check on contactInfo here, so the device decides whether to
             // accept an over-long value.
@@ -209,7 +209,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int SetSysContact(String contactInfo, IPAddress agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int SetSysContact(String contactInfo, IPAddress agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             // Set messages carry the write community string, while get messages carry the read
             // one.
@@ -225,7 +225,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysName(String agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysName(String agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             return RequestSysName(System.Net.Dns.GetHostAddresses(agentIP)[0], port, securityToken);
         }
@@ -237,7 +237,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysName(IPAddress agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysName(IPAddress agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             Message m = m_messageBuilder.GetSysNameMessage(securityToken);
             SendMessage(m, agentIP, port);
@@ -252,7 +252,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int SetSysName(String systemName, String agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int SetSysName(String systemName, String agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             return SetSysName(systemName, System.Net.Dns.GetHostAddresses(agentIP)[0], port, securityToken);
         }
@@ -265,7 +265,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int SetSysName(String systemName, IPAddress agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int SetSysName(String systemName, IPAddress agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             Message m = m_messageBuilder.SetSysNameMessage(systemName, securityToken);
             SendMessage(m, agentIP, port);
@@ -279,7 +279,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysLocation(String agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysLocation(String agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             return RequestSysLocation(System.Net.Dns.GetHostAddresses(agentIP)[0], port, securityToken);
         }
@@ -290,7 +290,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestSysLocation(IPAddress agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestSysLocation(IPAddress agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             Message m = m_messageBuilder.GetSysLocationMessage(securityToken);
             SendMessage(m, agentIP, port);
@@ -305,7 +305,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int SetSysLocation(String location, String agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int SetSysLocation(String location, String agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             return SetSysLocation(location, System.Net.Dns.GetHostAddresses(agentIP)[0], port, securityToken);
         }
@@ -318,7 +318,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int SetSysLocation(String location, IPAddress agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int SetSysLocation(String location, IPAddress agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             Message m = m_messageBuilder.SetSysLocationMessage(location, securityToken);
             SendMessage(m, agentIP, port);
@@ -332,7 +332,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestIfNumber(String agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestIfNumber(String agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             return RequestIfNumber(System.Net.Dns.GetHostAddresses(agentIP)[0], port, securityToken);
         }
@@ -344,7 +344,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestIfNumber(IPAddress agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestIfNumber(IPAddress agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             Message m = m_messageBuilder.GetIfNumberMessage(securityToken);
             SendMessage(m, agentIP, port);
@@ -359,7 +359,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestIfOperStatus(int index, String agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestIfOperStatus(int index, String agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             return RequestIfOperStatus(index, System.Net.Dns.GetHostAddresses(agentIP)[0], port, securityToken);
         }
@@ -372,7 +372,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
         /// <param name="port">The port.</param>
         /// <param name="securityToken">The security token.</param>
         /// <returns>User request ID</returns>
-        public int RequestIfOperStatus(int index, IPAddress agentIP, int port = 161, SNMPSecurityToken securityToken = null)
+        public int RequestIfOperStatus(int index, IPAddress agentIP, int port = SNMPServer.DefaultAgentMessagePort, SNMPSecurityToken securityToken = null)
         {
             Message m = m_messageBuilder.GetIfOperStatus(index, securityToken);
             SendMessage(m, agentIP, port);
