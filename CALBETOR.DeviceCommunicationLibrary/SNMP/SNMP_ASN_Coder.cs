@@ -138,8 +138,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.SNMP
             }
             // The first two arcs share one byte as 40*X+Y. For example 1.3 encodes as 43 (0x2B).
             // The range check above keeps this from exceeding one byte.
-            byte b = (byte)((40 * oid[0]) + oid[1]); 
-            aryOIDData.Add(b);
+            aryOIDData.Add((byte)((40 * oid[0]) + oid[1]));
             for (int i=2; i<oid.Length; i++)
             {
                 EncodeSingleOIDValue(oid[i], aryOIDData);
