@@ -166,7 +166,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.Adam {
             VerifyP2PBytesInternal(data, true);
 
             //parse/convert the data bytes into a channel validity bitset
-            System.Buffer.BlockCopy(data, 9, bytesMask, 0, 4);
+            System.Buffer.BlockCopy(data, DATA_MASK_START_INDEX, bytesMask, 0, 4);
             // BitArray takes bit 0 from the lowest bit of the first byte, so reversing these four
             // bytes makes channel 0 the lowest bit of the last packet byte.
             System.Array.Reverse(bytesMask); //correct for little-endian system architectures
