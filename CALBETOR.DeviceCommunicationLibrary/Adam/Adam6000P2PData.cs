@@ -221,7 +221,6 @@ namespace CALBETOR.DeviceCommunicationLibrary.Adam {
             const string COS_ON = "+";
             const string COS_OFF = " ";
             string retVal = "";
-            string tmp;
             string cos = "";
             // Only valid channels are printed. Example: channel 3 valid, on and changed gives
             // "ch3=1+  ".
@@ -229,8 +228,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.Adam {
                 if (arrDIValid[i] == true) {
                     int statusBit = arrDIStatus[i] ? 1 : 0;
                     cos = arrCOS[i] ? COS_ON : COS_OFF;
-                    tmp = "ch" + i.ToString() + "=" + statusBit.ToString() + cos;
-                    retVal += tmp;
+                    retVal += "ch" + i.ToString() + "=" + statusBit.ToString() + cos;
                     retVal += "  ";
                 }
             }
