@@ -129,7 +129,6 @@ namespace CALBETOR.DeviceCommunicationLibrary.Devices {
             // query firmware version response
             if (cmd is FirmwareVersionResponse) {
                 var fvResponse = cmd as FirmwareVersionResponse;
-                var mac = fvResponse.MacAddress;
                 ipAddress = e.SenderIP;
                 deviceUID = new DeviceUID(SupervisorID, ipAddress.ToString());
 
@@ -137,7 +136,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.Devices {
                 // A known address gets no new device or configuration query, so a repeated
                 // firmware reply is ignored.
                 if (device == null) {
-                    xpDevice = new XPortDevice(deviceUID, e.SenderIP, fvResponse as FirmwareVersionResponse);
+                    xpDevice = new XPortDevice(deviceUID, e.SenderIP, fvResponse);
                     m_XPortDeviceBuilder.IntializeXPortDevice(xpDevice);
                     // The device is registered before its configuration arrives, so DeviceDB
                     // lookups can return it half built.
