@@ -179,7 +179,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
                     if (m_IsFirstConnection)
                     {
                         // Will throw exception if APU is not found.
-                        if (!m_ConnectionCheck.Wait(2*70*1000))
+                        if (!m_ConnectionCheck.Wait(CALBETORConstants.APUXMLConnectionTimeout_ms))
                         {
                             // If device doesn't respond, blow exception.
                             throw new InvalidOperationException("APU not responding to messages.");
