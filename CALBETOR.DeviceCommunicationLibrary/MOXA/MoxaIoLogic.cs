@@ -52,7 +52,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.MOXA
             // A one-element array is used because the MXIO call returns the connection handle
             // through an array argument.
             m_ConnectionHandle = new int[1];
-            this.OperationTimeout_ms = 5000;
+            this.OperationTimeout_ms = CALBETORConstants.DefaultOperationTimeout_ms;
         }
 
         #region Device Methods (implemented)
