@@ -31,7 +31,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
         /// The lock only guards the lookup; the inner dictionary is handed out live and callers
         /// read it without the lock.
         /// </summary>
-        public Dictionary<String, String> this[String i] { get { lock (m_Configuration) { return m_Configuration[i]; } } }
+        public Dictionary<String, String> this[String settingName] { get { lock (m_Configuration) { return m_Configuration[settingName]; } } }
         /// <summary>
         /// Returns the live table itself, so the lock does not cover anything the caller does with
         /// it afterwards.
@@ -100,10 +100,10 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
             // Each missing child becomes null here; a missing UpdateTime still fails later when
             // DetectionEventArgs parses the time.
             var id = detection.Element("ID") == null ? null : detection.Element("ID").Value;
-            var det = detection.Element("DetectionEvent") == null ? null : detection.Element("DetectionEvent").Value;
+            var detectionEvent = detection.Element("DetectionEvent") == null ? null : detection.Element("DetectionEvent").Value;
             var time = detection.Element("UpdateTime") == null ? null : detection.Element("UpdateTime").Value;
-            var deta = detection.Element("Details") == null ? null : detection.Element("Details").Value;
-            DetectionEvent.SafeInvoke(this, new DetectionEventArgs(id, det, time, deta));
+            var details = detection.Element("Details") == null ? null : detection.Element("Details").Value;
+            DetectionEvent.SafeInvoke(this, new DetectionEventArgs(id, detectionEvent, time, details));
         }
 
         /// <summary>
@@ -192,10 +192,10 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
                 m_Configuration.Clear();
                 foreach (KeyValuePair<String, String> setting in config)
                 {
-                    Dictionary<String, String> i = new Dictionary<string, string>(1);
-                    if (ConfigurationOptionBlocks.Contains(setting.Key)) { i.Add(setting.Value, "true"); }
-                    else { i.Add("CurrentValue", setting.Value); }
-                    m_Configuration.Add(setting.Key, i);
+                    Dictionary<String, String> temp = new Dictionary<string, string>(1);
+                    if (ConfigurationOptionBlocks.Contains(setting.Key)) { temp.Add(setting.Value, "true"); }
+                    else { temp.Add("CurrentValue", setting.Value); }
+                    m_Configuration.Add(setting.Key, temp);
                 }
             }
         }

@@ -23,7 +23,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
         public String State { get { return m_State; } private set { m_State = value; } }
         public Boolean IsCommunicating { get { return m_Communicating; } private set { m_Communicating = value; } }
         public DateTime LastUpdate { get { return m_Time; } private set { m_Time = value; } }
-        public Dictionary<String, String> this[String i] { get { lock (m_Configuration) { return m_Configuration[i]; } } }
+        public Dictionary<String, String> this[String settingName] { get { lock (m_Configuration) { return m_Configuration[settingName]; } } }
         public Dictionary<String, Dictionary<String, String>> Configuration { get { lock (m_Configuration) { return m_Configuration; } } }
         public Dictionary<String, IAPUChannel> Zones { get { return m_Zones; } }
 
@@ -67,18 +67,18 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
                 var deviceRecordStatus  = zoneRecord.Element("Status");
                 // Zones are created from the DeviceStatusReport elements present at construction;
                 // zones reported later are not added.
-                var t = new APUChannel(this, deviceRecordIdent.Element("DeviceName").Value, deviceRecordIdent.Element("DeviceType").Value, 
+                var zone = new APUChannel(this, deviceRecordIdent.Element("DeviceName").Value, deviceRecordIdent.Element("DeviceType").Value, 
                     deviceRecordStatus.Element("DeviceState").Value, deviceRecordStatus.Element("CommunicationState").Value == "OK", 
                     DateTime.Parse(deviceRecordStatus.Element("UpdateTime").Value));
 
                 // Add throws if two zone records share a DeviceName.
-                m_Zones.Add(t.Name, t);
-                t.ChannelStateChangedEvent += new EventHandler<StateChangedEventArgs>(OnZoneChannelStateChangedEvent);
-                t.DetectionEvent += new EventHandler<DetectionEventArgs>(OnZoneDetectionEvent);
+                m_Zones.Add(zone.Name, zone);
+                zone.ChannelStateChangedEvent += new EventHandler<StateChangedEventArgs>(OnZoneChannelStateChangedEvent);
+                zone.DetectionEvent += new EventHandler<DetectionEventArgs>(OnZoneDetectionEvent);
                 // Zone settings requests are relayed with the zone as sender so the receiver can
                 // tell which device asked.
-                t.RequestChangeSettingsEvent += new EventHandler<ChangeSettingsEventArgs>(OnZoneRequestChangeSettingsEvent);
-                t.RequestSettingsEvent += new EventHandler<EventArgs>(OnZoneRequestSettingsEvent);
+                zone.RequestChangeSettingsEvent += new EventHandler<ChangeSettingsEventArgs>(OnZoneRequestChangeSettingsEvent);
+                zone.RequestSettingsEvent += new EventHandler<EventArgs>(OnZoneRequestSettingsEvent);
             }
         }
 
@@ -146,10 +146,10 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
         {
             if (detection == null) { return; }
             var id = detection.Element("ID") == null ? null : detection.Element("ID").Value;
-            var det = detection.Element("DetectionEvent") == null ? null : detection.Element("DetectionEvent").Value;
+            var detectionEvent = detection.Element("DetectionEvent") == null ? null : detection.Element("DetectionEvent").Value;
             var time = detection.Element("UpdateTime") == null ? null : detection.Element("UpdateTime").Value;
-            var deta = detection.Element("Details") == null ? null : detection.Element("Details").Value;
-            DetectionEvent.SafeInvoke(this, new DetectionEventArgs(id, det, time, deta));
+            var details = detection.Element("Details") == null ? null : detection.Element("Details").Value;
+            DetectionEvent.SafeInvoke(this, new DetectionEventArgs(id, detectionEvent, time, details));
         }
 
         /// <summary>

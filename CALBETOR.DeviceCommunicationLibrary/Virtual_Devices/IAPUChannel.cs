@@ -23,7 +23,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.Virtual_Devices
         /// Looks up one configuration section by name, returning its settings as a name-to-value
         /// map.
         /// </summary>
-        Dictionary<string, string> this[string i] { get; }
+        Dictionary<string, string> this[string settingName] { get; }
 
         //API
         void UpdateSettings();
