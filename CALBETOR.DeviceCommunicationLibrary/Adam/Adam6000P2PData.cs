@@ -166,7 +166,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.Adam {
             VerifyP2PBytesInternal(data, true);
 
             //parse/convert the data bytes into a channel validity bitset
-            System.Buffer.BlockCopy(data, 9, bytesMask, 0, 4);
+            System.Buffer.BlockCopy(data, DATA_MASK_START_INDEX, bytesMask, 0, 4);
             // BitArray takes bit 0 from the lowest bit of the first byte, so reversing these four
             // bytes makes channel 0 the lowest bit of the last packet byte.
             System.Array.Reverse(bytesMask); //correct for little-endian system architectures
@@ -221,7 +221,6 @@ namespace CALBETOR.DeviceCommunicationLibrary.Adam {
             const string COS_ON = "+";
             const string COS_OFF = " ";
             string retVal = "";
-            string tmp;
             string cos = "";
             // Only valid channels are printed. Example: channel 3 valid, on and changed gives
             // "ch3=1+  ".
@@ -229,8 +228,7 @@ namespace CALBETOR.DeviceCommunicationLibrary.Adam {
                 if (arrDIValid[i] == true) {
                     int statusBit = arrDIStatus[i] ? 1 : 0;
                     cos = arrCOS[i] ? COS_ON : COS_OFF;
-                    tmp = "ch" + i.ToString() + "=" + statusBit.ToString() + cos;
-                    retVal += tmp;
+                    retVal += "ch" + i.ToString() + "=" + statusBit.ToString() + cos;
                     retVal += "  ";
                 }
             }
