@@ -690,16 +690,16 @@ namespace CALBETOR.DeviceSDK.FiberDefenderDevice
 
             string xportName = string.Format("{0}:{1}", ipAddress, port);
 
-            var api = new FiberDefenderAPU(new DeviceUID("ip", xportName), ipAddress, port);
+            var apu = new FiberDefenderAPU(new DeviceUID("ip", xportName), ipAddress, port);
 
             // Half of timeout_ms is given to the validity check.
-            if (api.CheckIfValidAPU(timeout_ms / 2) == false)
+            if (apu.CheckIfValidAPU(timeout_ms / 2) == false)
             {
                 return null;
             }
             else
             {
-                return new FiberDefenderDevice.FiberDefenderAPUDevice(api, DeviceCommunicationLibrary.CALBETORConstants.DefaultOperationTimeout_ms);
+                return new FiberDefenderDevice.FiberDefenderAPUDevice(apu, DeviceCommunicationLibrary.CALBETORConstants.DefaultOperationTimeout_ms);
             }
         }
 
